@@ -1,0 +1,38 @@
+using Fentenix;
+using UnityEngine;
+using System.Linq;
+using System.Collections.Generic;
+using Assets.Scripts.Model.Data;
+using Fentenix.Core;
+using Assets.Scripts.Controller.Actor;
+using Assets.Scripts.Controller.GameModes;
+using Approval;
+using Assets.Scripts.Core;
+
+public class CommandMuxController : MonoBehaviour, ICommand
+{
+    public bool IsActive;
+
+    public Transform[] Targets;
+
+    private IList<ICommand> commands;
+
+    void Awake()
+    {
+        commands = new List<ICommand>();
+        foreach(Transform target in Targets) {
+            var command = target.GetComponents<MonoBehaviour>().OfType<ICommand>().FirstOrDefault(c => c != null);
+            if(command != null) {
+                commands.Add(command);
+            }
+        }
+    }
+
+    public void Execute(object param) {
+        var config = param as IDictionary<string, object>;
+        if(config != null) {
+            int id = (int)config.GetIfContains("id", -1);
+            bool state = (bool)config.GetIfContains("state", true);
+        }
+    }
+}

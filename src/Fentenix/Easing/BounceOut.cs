@@ -1,0 +1,26 @@
+namespace Fentenix.Easing
+{
+	public sealed class BounceOut : Ease
+	{
+		public static readonly BounceOut ease = new BounceOut();
+		public BounceOut() : base(null, null)
+		{ }
+
+		public override double getRatio(double p) 
+		{
+			if(p < 1d/2.75d)
+			{
+				return 7.5625d * p * p;
+			}
+			else if(p < 2d/2.75d)
+			{
+				return 7.5625d * (p -= 1.5d/2.75d) * p + 0.75d;
+			}
+			else if(p < 2.5d/2.75d)
+			{
+				return 7.5625d * (p -= 2.25d/2.75d) * p + 0.9375d;
+			}
+			return 7.5625d * (p -= 2.625d/2.75d) * p + 0.984375d;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Fentenix.Easing
+{
+	public sealed class SineInOut : Ease 
+	{
+		public static SineInOut ease = new SineInOut();
+		public SineInOut() : base(null, null)
+		{ }
+
+		public override double getRatio(double p) 
+		{
+			return -0.5d * (Math.Cos(Math.PI * p) - 1d);
+		}
+	}
+}

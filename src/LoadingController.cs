@@ -1,0 +1,37 @@
+using Fentenix;
+using UnityEngine;
+
+public class LoadingController : MiniIniMoBehaviour
+{
+
+	public Transform cameraHUD;
+	public float FadeTime = 1.0f;
+	private float bgAlpha;
+	private tk2dBaseSprite bg;
+
+	// Use this for initialization
+	void Start() {
+		GameObject go = Resources.Load("HUD/PretoFade") as GameObject;
+
+		go.transform.parent = cameraHUD;
+		go.transform.localPosition = Vector3.zero;
+
+		DontDestroyOnLoad(go);
+
+		bg.GetComponent<tk2dSprite>();
+    }
+
+	private void FadeIn()
+	{
+	}
+
+	private void FadeOut()
+	{
+		
+	}
+
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
