@@ -5,6 +5,7 @@ using Fentenix.Core;
 using UnityEngine;
 using Assets.Scripts.Core;
 using Mathf = UnityEngine.Mathf;
+using Time = UnityEngine.Time;
 
 [ExecuteInEditMode()]
 public class BaggageCarouselController : TrackableBehaviour, ICommand, IForceApplier {

@@ -17,7 +17,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Assets.Scripts.Core.Events;
 
 /// <summary>
 /// Representa as propriedades e comportamentos de um personagem.
@@ -992,7 +991,7 @@ public abstract class Character : MonoBehaviour {
 		RaycastHit hit;
 		// Rigidbody.SweepTest returns true when the swept collider would hit something within
 		// sweepDistance. The hit details are discarded.
-		return transform.rigidbody.SweepTest (direction, out hit, sweepDistance);
+		return !transform.rigidbody.SweepTest (direction, out hit, sweepDistance);
 	}
 
 	/// <summary>
@@ -1031,7 +1030,7 @@ public abstract class Character : MonoBehaviour {
 				// The two weights are ORed to find the figure the group would become. The sweep
 				// then looks upward over the height difference between that figure and this one,
 				// and its result goes to the button as the second argument.
-				Character dest = charactersController.Get(ch.Weight | Weight);
+				Character dest = charactersController.Get(ch.Weight | Weight, false);
 			
 				bool spaceForClimb = SweepTest(Vector3.up, dest.Height - Height);
 			

@@ -5,12 +5,9 @@ using System.Collections.Generic;
 using System;
 using Fentenix.Easing;
 using Fentenix;
-using com.dependentmethod.documentator;
 using SmoothMoves;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Controller.GameModes;
 using Assets.Scripts.Core;
-using Assets.Scripts.Platform;
 
 public class CommandHubController : TrackableBehaviour, ICommand
 {

@@ -4,9 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Assets.Scripts.Model.Data;
 using Fentenix.Core;
-using Assets.Scripts.Controller.Actor;
-using Assets.Scripts.Controller.GameModes;
-using Approval;
 using Assets.Scripts.Core;
 
 public class CommandMuxController : MonoBehaviour, ICommand

@@ -5,7 +5,6 @@ using Fentenix.Easing;
 using System.Linq;
 using Assets.Scripts.Model;
 using Assets.Scripts.Model.Data;
-using Assets.Scripts.Controller.Actor;
 using System.Text.RegularExpressions;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Core;

@@ -5,10 +5,8 @@ using Fentenix.Easing;
 using System.Linq;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Assets.Scripts.Controller.Actor;
 using Fentenix.Core;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Controller.GameModes;
 using Assets.Scripts.Core;
 using Assets.Scripts.Model.Data;
 

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Bottle;
+using Random = UnityEngine.Random;
 
 public class EndLevelTriggerController : TriggerControllerBase
 {

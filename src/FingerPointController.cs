@@ -30,7 +30,7 @@ public class FingerPointController : MonoBehaviour, ICommand
             }
             GameObject.Destroy(this.gameObject);
         }
-        else if (SkillToEnable != Skill.None)
+        else if (SkillToEnable != Skill.Nothing)
         {
             Managers.Get<ControllerManager>().Skill.SetEnabled(SkillToEnable, true);
         }

@@ -18,7 +18,7 @@ public class LoadingController : MiniIniMoBehaviour
 
 		DontDestroyOnLoad(go);
 
-		bg.GetComponent<tk2dSprite>();
+		bg = go.GetComponent<tk2dSprite>();
     }
 
 	private void FadeIn()

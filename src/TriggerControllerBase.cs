@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using Assets.Scripts.Core;
-using Assets.Scripts.Enums;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Model;
 using Assets.Scripts.Utils;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Model;
 
-using Assets.Scripts.Enums;
 
 using Assets.Scripts.Managers;
 

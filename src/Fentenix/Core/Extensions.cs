@@ -14,7 +14,7 @@ namespace Fentenix.Core
             return (dict.ContainsKey(key) ? dict[key] : defaultValue);
         }
 
-        public static void RemoveRange<T, U>(this IDictionary<T, U> dict, IEnumerable<T> keys)
+        public static void RemoveRange<T, U>(this IDictionary<T, U> dict, params T[] keys)
         {
             foreach (T key in keys) {
                 // Absent or repeated keys are ignored, since Remove just returns false for them.

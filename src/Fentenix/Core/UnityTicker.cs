@@ -12,13 +12,13 @@ namespace Fentenix.Core
 
         public override double Ticks
         {
-            get { return Time.time - initialTicks; }
+            get { return UnityEngine.Time.time - initialTicks; }
         }
 
 
         protected override void Setup()
         {
-            initialTicks = Time.time;
+            initialTicks = UnityEngine.Time.time;
         }
 
         public void Update()

@@ -5,7 +5,6 @@
 using Fentenix;
 using Fentenix.Core;
 using UnityEngine;
-using Utility;
 using Time = UnityEngine.Time;
 
 namespace Fentenix.Core

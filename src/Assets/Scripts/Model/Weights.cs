@@ -8,6 +8,7 @@ namespace Assets.Scripts.Model
     [Flags]
     public enum Weights
     {
+        None = 0,
         Mini = 1,
         Ini = 2,
         Mo = 4,

@@ -4,11 +4,11 @@
  * CharacterDoneGrouping too, whose End turns skills back on.
  */
 using Assets.Scripts.Core.StateMachine;
+using IState = Assets.Scripts.Core.StateMachine.IState;
 
 using Assets.Scripts.Core;
 using Assets.Scripts.Model;
 using Assets.Scripts.Model.Characters;
-using Assets.Scripts.Core.Events;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {

@@ -4,10 +4,10 @@
  * Character's collision and fall handlers skip platform parenting and falling.
  */
 using Assets.Scripts.Core.StateMachine;
+using IState = Assets.Scripts.Core.StateMachine.IState;
 using Assets.Scripts.Core;
 using Assets.Scripts.Model;
 using Assets.Scripts.Model.Characters;
-using Assets.Scripts.Core.Events;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {

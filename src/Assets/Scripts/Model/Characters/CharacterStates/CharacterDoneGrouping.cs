@@ -4,6 +4,7 @@
  * swallowed or kicked states turned off.
  */
 using Assets.Scripts.Core.StateMachine;
+using IState = Assets.Scripts.Core.StateMachine.IState;
 using Assets.Scripts.Model.Characters;
 using Assets.Scripts.Model;
 

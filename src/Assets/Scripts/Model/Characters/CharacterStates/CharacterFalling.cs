@@ -6,11 +6,11 @@
  */
 using UnityEngine;
 using Assets.Scripts.Core.StateMachine;
+using IState = Assets.Scripts.Core.StateMachine.IState;
 
 using Assets.Scripts.Core;
 using Assets.Scripts.Model;
 using Assets.Scripts.Model.Characters;
-using Assets.Scripts.Core.Events;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {

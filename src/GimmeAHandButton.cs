@@ -1,0 +1,6 @@
+/*
+ * Skill button that CharactersController.CastRay answers with the GimmeAHand move.
+ */
+public class GimmeAHandButton : CharacterButtonBase
+{
+}

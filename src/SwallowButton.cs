@@ -1,0 +1,6 @@
+/*
+ * Skill button that CharactersController.CastRay answers with the Swallow move.
+ */
+public class SwallowButton : CharacterButtonBase
+{
+}

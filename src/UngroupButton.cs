@@ -1,0 +1,6 @@
+/*
+ * Skill button that CharactersController.CastRay answers with the Ungroup move.
+ */
+public class UngroupButton : CharacterButtonBase
+{
+}
