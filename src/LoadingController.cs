@@ -11,7 +11,7 @@ public class LoadingController : MiniIniMoBehaviour
 
 	// Use this for initialization
 	void Start() {
-		GameObject go = Resources.Load("HUD/PretoFade") as GameObject;
+		GameObject go = Instantiate(Resources.Load("HUD/PretoFade")) as GameObject;
 
 		go.transform.parent = cameraHUD;
 		go.transform.localPosition = Vector3.zero;

@@ -243,7 +243,7 @@ public class WeightScaleControler: TrackableBehaviour
 				onComplete = new Action<object>((param) =>
 				{
 					isTweening = false;
-					State = isActive ? 1 : 0;
+					State = willActivate ? 1 : 0;
 
 					if (instant || !executeCommand) return;
 

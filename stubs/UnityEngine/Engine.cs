@@ -195,7 +195,7 @@ namespace UnityEngine
         bool playing;
         public bool enableEmission = true;
         public bool isPlaying => playing;
-        public void Play() { foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) p.playing = true; }
-        public void Stop() { foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) p.playing = false; }
+        public void Play() { foreach (var p in gameObject.GetComponentsInChildren<ParticleSystem>(true)) p.playing = true; }
+        public void Stop() { foreach (var p in gameObject.GetComponentsInChildren<ParticleSystem>(true)) p.playing = false; }
     }
 }

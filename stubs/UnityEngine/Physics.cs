@@ -13,8 +13,19 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
+        bool on = true;
         public bool isTrigger;
+        // A trigger switched on meets at once what it overlaps.
+        public bool enabled
+        {
+            get => on;
+            set
+            {
+                bool was = on;
+                on = value;
+                if (value && !was && isTrigger && Live) Physics.Enabled(this);
+            }
+        }
         internal Rigidbody attachedRigidbody
         {
             get
@@ -204,6 +215,19 @@ namespace UnityEngine
                 rb.transform.position += move;
             }
             Contacts(Live());
+        }
+
+        // OnTriggerEnter for each pair a trigger makes the moment it is enabled; the next step finds them staying.
+        internal static void Enabled(Collider trigger)
+        {
+            foreach (var c in Live())
+            {
+                Rigidbody ra = trigger.attachedRigidbody, rb = c.attachedRigidbody;
+                if (c == trigger || !ra && !rb || ra == rb || !Overlap(trigger.bounds, c.bounds, 0)) continue;
+                var pair = trigger.id < c.id ? (trigger, c) : (c, trigger);
+                contacts[pair] = true;
+                Notify(pair, true, "Enter");
+            }
         }
 
         static bool Overlap2(Bounds b, Bounds o, Vector3 move)

@@ -14,7 +14,7 @@ public PropertyPolicyCache () {
 			if(cache == null) {
 				Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
                 IEnumerable<Type> policyTypes = 
-					from a in assemblies.SelectMany((Assembly a) => LoadableTypes(a), (Assembly a, Type t) => new { a, t })
+					from a in assemblies.SelectMany((Assembly a) => a.GetTypes(), (Assembly a, Type t) => new { a, t })
 					where typeof(IPropertyTypePolicy).IsAssignableFrom(a.t) && a.t.IsClass && !a.t.IsAbstract
 					select a.t;
 				cache = new Dictionary<Type, IPropertyTypePolicy>();
@@ -27,11 +27,6 @@ public PropertyPolicyCache () {
 				}
 			}
 			return cache.GetIfContains(type, null);
-		}
-		// A host or test runner loads assemblies whose types can't all be loaded; those are passed over.
-		static IEnumerable<Type> LoadableTypes(Assembly a) {
-			try { return a.GetTypes(); }
-			catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
 		}
 	}
 }

@@ -3,7 +3,6 @@
  * edge, Mini launched by a kick), then hands it to the next state or lets it stand.
  */
 using UnityEngine;
-using Assets.Scripts.Core.StateMachine;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {
@@ -52,6 +51,7 @@ namespace Assets.Scripts.Model.Characters.CharacterStates
 			if (to.x != from.x)
 				character.Direction = Mathf.Sign (to.x - from.x);
 			character.UseGravity = false;
+			character.rigidbody.velocity = Vector3.zero;
 			character.CheckFallingState = false;
 			character.PlayAnimation (animation);
 		}

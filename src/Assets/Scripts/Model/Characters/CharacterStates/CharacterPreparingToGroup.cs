@@ -5,59 +5,52 @@
  */
 using System;
 using UnityEngine;
-using Assets.Scripts.Core.StateMachine;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {
-	public class CharacterPreparingToGroup : ICharacterState
+	public class CharacterPreparingToGroup : CharacterAnimationState
 	{
-		private Character character;
-		private Character target;
 		private float goingHeight;
 		private Action onGrouped;
 		private Vector3 top;
 
-		public CharacterPreparingToGroup (Character c, Character target, Vector3 position, float goingHeight, Action onGrouped) {
-			this.character = c;
-			this.target = target;
+		public CharacterPreparingToGroup (Character c, Character target, Vector3 position, float goingHeight, Action onGrouped) : base (c, "Sobe", target) {
 			this.goingHeight = goingHeight;
 			this.onGrouped = onGrouped;
 		}
 
-		public bool IsInterruptable { get; private set; }
+		protected override bool Ready { get { return character.Position.x == top.x && character.Position.y == top.y; } }
 
-		public void Update ()
+		public override void Update ()
 		{
 			Vector3 position = character.Position;
 			float step = character.ClimbSpeed * Time.deltaTime;
 			position.x = Mathf.MoveTowards (position.x, top.x, step);
 			position.y = Mathf.MoveTowards (position.y, top.y, step);
 			character.Position = position;
-
-			if (position.x != top.x || position.y != top.y || CharacterStandingToGroup.IsWaiting (target))
-				return;
-
-			IsInterruptable = true;
-			if (onGrouped != null)
-				onGrouped ();
-			character.SetState (new CharacterDoneGrouping (character), true);
+			base.Update ();
 		}
 
-		public void Begin ()
+		public override void Begin ()
 		{
-			top = new Vector3 (target.X, target.Y + goingHeight - character.Height, character.Z);
-			if (target.X != character.X)
-				character.Direction = Mathf.Sign (target.X - character.X);
-
+			top = new Vector3 (Partner.X, Partner.Y + goingHeight - character.Height, character.Z);
 			character.UseGravity = false;
 			character.CheckFallingState = false;
-			character.PlayAnimation ("Sobe");
+			character.rigidbody.velocity = Vector3.zero;
+			base.Begin ();
 		}
 
-		public void End ()
+		public override void End ()
 		{
 			character.UseGravity = true;
 			character.CheckFallingState = true;
+		}
+
+		protected override void Finish ()
+		{
+			if (onGrouped != null)
+				onGrouped ();
+			base.Finish ();
 		}
 	}
 }

@@ -3,7 +3,6 @@
  * apply (a conveyor, for example). Always interruptible; it is the bottom state of every figure.
  */
 using UnityEngine;
-using Assets.Scripts.Core.StateMachine;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {

@@ -1,9 +1,9 @@
 /*
  * A figure stands waiting for its partner of a group move (climb, swallow, kick, hand). When the
- * partner's state becomes the awaited type, the figure takes the next state it was given.
+ * partner's state becomes the awaited type, the figure takes the next state it was given; when the
+ * partner no longer heads for that move with this figure, it gives up.
  */
 using System;
-using Assets.Scripts.Core.StateMachine;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {
@@ -35,10 +35,24 @@ namespace Assets.Scripts.Model.Characters.CharacterStates
 			return c.CurrentStateType == typeof(CharacterStandingToGroup) || c.StackedStateType == typeof(CharacterStandingToGroup);
 		}
 
+		private bool IsPartnerComing ()
+		{
+			foreach (ICharacterState state in new[] { other.PeekState (), other.PeekStackedState () })
+			{
+				CharacterWalking walk = state as CharacterWalking;
+				CharacterAnimationState move = (walk != null ? walk.NextState : state) as CharacterAnimationState;
+				if (move != null && move.GetType () == awaited && move.Partner == character)
+					return true;
+			}
+			return false;
+		}
+
 		public void Update ()
 		{
 			standing.Update ();
-			if (other.CurrentStateType == awaited)
+			if (!IsPartnerComing ())
+				character.ResetState ();
+			else if (other.CurrentStateType == awaited)
 				character.SetState (next);
 		}
 

@@ -4,7 +4,6 @@
  * NextState, or stands. Reset faces the destination again after it was changed.
  */
 using UnityEngine;
-using Assets.Scripts.Core.StateMachine;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {

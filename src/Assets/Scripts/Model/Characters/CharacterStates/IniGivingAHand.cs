@@ -11,12 +11,12 @@ namespace Assets.Scripts.Model.Characters.CharacterStates
 
 		protected override void Finish ()
 		{
-			float side = Mathf.Sign (character.X - partner.X);
-			Vector3 position = partner.Position;
-			position.x = character.X + character.Offset.x - partner.Offset.x + side * (character.Width + partner.Width) * 0.5f;
-			position.y = character.Y + character.Offset.y - partner.Offset.y;
-			partner.Position = position;
-			partner.Direction = side;
+			float side = Mathf.Sign (character.X - Partner.X);
+			Vector3 position = Partner.Position;
+			position.x = character.X + character.Offset.x - Partner.Offset.x + side * (character.Width + Partner.Width) * 0.5f;
+			position.y = character.Y + character.Offset.y - Partner.Offset.y;
+			Partner.Translate (position - Partner.Position);
+			Partner.Direction = side;
 			base.Finish ();
 		}
 	}

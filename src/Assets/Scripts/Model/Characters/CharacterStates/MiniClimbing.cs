@@ -4,7 +4,6 @@
  * Not interruptible while climbing; at the end Mini takes NextState (a trigger may set it) or stands.
  */
 using UnityEngine;
-using Assets.Scripts.Core.StateMachine;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {
@@ -59,6 +58,7 @@ namespace Assets.Scripts.Model.Characters.CharacterStates
 			x = ladder.transform.position.x;
 			destinationY = (up ? top : bot) - character.Offset.y;
 			character.UseGravity = false;
+			character.rigidbody.velocity = Vector3.zero;
 			character.CheckFallingState = false;
 			character.PlayAnimation ("Escada");
 		}
