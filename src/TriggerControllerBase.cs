@@ -175,7 +175,7 @@ public class TriggerControllerBase: MiniIniMoBehaviour
 				charactersController.SelectCharacter(CharacterToSelect) == true)
 			{
 				// Logs the selection to GameAnalytics
-				var eventId = String.Format("Select Character:Trigger:{0}", charactersController);
+				var eventId = String.Format("Select Character:Trigger:{0}", CharacterToSelect);
 				Design.NewEvent(eventId, Time.timeSinceLevelLoad);
 			}
 		}

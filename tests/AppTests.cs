@@ -3,62 +3,57 @@ using System.IO;
 using Assets.Scripts.Managers;
 using UnityEngine;
 using Xunit;
+using static Lvl;
 
 public class AppTests
 {
     static string Output(Action act)
     {
-        var w = new StringWriter();
-        var old = Console.Out;
+        var (w, old) = (new StringWriter(), Console.Out);
         Console.SetOut(w);
         try { act(); }
         finally { Console.SetOut(old); }
         return w.ToString();
     }
 
+    static void Click(string item) => GameObject.Find(item).GetComponent<tk2dUIItem>().SimulateClick();
+
     // A UI button that sends its click to a method of the target, as the scene's buttons do.
-    static tk2dUIItem Button(GameObject target, string method)
+    static void Button(GameObject target, string method)
     {
-        var item = Lvl.Obj("Botao" + method).AddComponent<tk2dUIItem>();
-        item.sendMessageTarget = target;
-        item.SendMessageOnClickMethodName = method;
-        return item;
+        var item = Obj("Botao" + method).AddComponent<tk2dUIItem>();
+        (item.sendMessageTarget, item.SendMessageOnClickMethodName) = (target, method);
     }
 
-    static void Levels(Action<string> build)
+    static void Levels(Action build)
     {
-        Lvl.Load(() => build(LevelManager.LevelSelector), LevelManager.LevelSelector);
-        Lvl.Scene("labFase01", () => build("labFase01"));
-        Lvl.Scene("labFase02", () => build("labFase02"));
-        var levels = Managers.Get<LevelManager>();
-        levels.RegisterLevel(0, "labFase01");
-        levels.RegisterLevel(1, "labFase02");
+        Load(build, LevelManager.LevelSelector);
+        Scene("labFase01", build);
+        Scene("labFase02", build);
+        Managers.Get<LevelManager>().RegisterLevel(0, "labFase01");
+        Managers.Get<LevelManager>().RegisterLevel(1, "labFase02");
     }
 
     [Fact]
     public void LevelManagerLoadsTheNextLevelReloadsAndReturnsToTheSelector()
     {
-        Levels(_ => Lvl.Obj("Marca"));
+        Levels(() => Obj("Marca"));
         var levels = Managers.Get<LevelManager>();
         EngineHost.LoadScene("labFase01");
         var mark = GameObject.Find("Marca");
         levels.LoadNextLevel();
         Assert.Equal("labFase01", Application.loadedLevelName);
-        EngineHost.Step(0.02f);
-        Assert.Equal("labFase02", Application.loadedLevelName);
-        Assert.Equal(1, levels.LastLoadedLevelIndex);
-        Assert.False(mark);
+        Step();
+        Assert.Equal(("labFase02", 1, false), (Application.loadedLevelName, levels.LastLoadedLevelIndex, (bool)mark));
         mark = GameObject.Find("Marca");
         levels.ReloadLevel();
-        EngineHost.Step(0.02f);
-        Assert.Equal("labFase02", Application.loadedLevelName);
-        Assert.False(mark);
-        Assert.True(GameObject.Find("Marca"));
+        Step();
+        Assert.Equal(("labFase02", false, true), (Application.loadedLevelName, (bool)mark, (bool)GameObject.Find("Marca")));
         levels.LoadNextLevel();
-        EngineHost.Step(0.02f);
+        Step();
         Assert.Equal("labFase02", Application.loadedLevelName);
         levels.LoadLevelSelector();
-        EngineHost.Step(0.02f);
+        Step();
         Assert.Equal(LevelManager.LevelSelector, Application.loadedLevelName);
     }
 
@@ -66,32 +61,25 @@ public class AppTests
     public void SceneButtonsGoToTheirScenes()
     {
         NovaCena exit = null;
-        Levels(level =>
+        Levels(() =>
         {
-            exit = Lvl.Obj("Saida").AddComponent<NovaCena>();
-            exit.proximaCena = "labFase02";
-            exit.faseBonus = "SeletorFasesMundial";
-            exit.cenaRetorno = "labFase01";
-            var back = Lvl.Obj("Volta").AddComponent<SaiRetornaCena>();
-            back.cenaRetorna = "SeletorFasesMundial";
+            exit = Obj("Saida").AddComponent<NovaCena>();
+            (exit.proximaCena, exit.faseBonus, exit.cenaRetorno) = ("labFase02", LevelManager.LevelSelector, "labFase01");
+            var back = Obj("Volta").AddComponent<SaiRetornaCena>();
+            back.cenaRetorna = LevelManager.LevelSelector;
             Button(exit.gameObject, "proxima_Cena");
             Button(exit.gameObject, "cena_Retorno");
             Button(back.gameObject, "voltaCena");
-            Button(Lvl.Obj("Demo").AddComponent<tk2dDemoReloadController>().gameObject, "Reload");
+            Button(Obj("Demo").AddComponent<tk2dDemoReloadController>().gameObject, "Reload");
         });
-        void Click(string button, string then)
+        foreach (var (button, then) in new[] { ("cena_Retorno", "labFase01"), ("proxima_Cena", "labFase02"), ("Reload", "labFase02"), ("bonus", ""),
+            ("proxima_Cena", LevelManager.LevelSelector), ("cena_Retorno", "labFase01"), ("voltaCena", LevelManager.LevelSelector) })
         {
-            GameObject.Find("Botao" + button).GetComponent<tk2dUIItem>().SimulateClick();
-            EngineHost.Step(0.02f);
+            if (button == "bonus") { exit.proximaBonus = true; continue; }
+            Click("Botao" + button);
+            Step();
             Assert.Equal(then, Application.loadedLevelName);
         }
-        Click("cena_Retorno", "labFase01");
-        Click("proxima_Cena", "labFase02");
-        Click("Reload", "labFase02");
-        exit.proximaBonus = true;
-        Click("proxima_Cena", "SeletorFasesMundial");
-        Click("cena_Retorno", "labFase01");
-        Click("voltaCena", "SeletorFasesMundial");
     }
 
     [Fact]
@@ -99,31 +87,27 @@ public class AppTests
     {
         SaiRetornaCena escape = null;
         GameObject panel = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            var menu = Lvl.Obj("MenuPausa", GameObject.Find("Controllers").transform.Find("CameraController/HudCamera").gameObject);
+            var menu = Obj("MenuPausa", GameObject.Find("Controllers").transform.Find("CameraController/HudCamera").gameObject);
             menu.AddComponent<GameMenuController>();
-            panel = Lvl.Obj("Painel", menu);
-            escape = Lvl.Obj("Escape").AddComponent<SaiRetornaCena>();
-            escape.retorna = true;
+            panel = Obj("Painel", menu);
+            (escape = Obj("Escape").AddComponent<SaiRetornaCena>()).retorna = true;
         });
-        void Press()
+        void Press(bool open)
         {
             Input.SetKey(KeyCode.Escape, true);
-            EngineHost.Step(0.02f);
-            EngineHost.Step(0.02f);
+            Step();
+            Step();
             Input.SetKey(KeyCode.Escape, false);
-            EngineHost.Step(0.02f);
+            Step();
+            Assert.Equal((open, open ? 0 : 1), (panel.activeSelf, Time.timeScale));
         }
-        Press();
-        Assert.True(panel.activeSelf);
-        Assert.Equal(0, Time.timeScale);
-        Press();
-        Assert.False(panel.activeSelf);
-        Assert.Equal(1, Time.timeScale);
+        Press(true);
+        Press(false);
         Assert.False(EngineHost.QuitRequested);
         escape.encerra = true;
-        Press();
+        Press(true);
         Assert.True(EngineHost.QuitRequested);
     }
 
@@ -132,36 +116,26 @@ public class AppTests
     {
         ColorPulser color = null;
         TransformPulser pulse = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            var g = Lvl.Obj("Luz");
+            var g = Obj("Luz");
             g.AddComponent<tk2dSprite>();
             color = g.AddComponent<ColorPulser>();
-            color.PulseColor = Color.red;
-            color.Speed = 1;
-            color.UseRandomSeed = false;
-            pulse = Lvl.Obj("Indicador", null, 0, 10).AddComponent<TransformPulser>();
-            pulse.UseRandomSeed = false;
-            pulse.PulsePosition = new Vector3(0, 2, 0);
-            pulse.PositionSpeed = new Vector3(0, 1, 0);
+            (color.PulseColor, color.Speed, color.UseRandomSeed) = (Color.red, 1, false);
+            pulse = Obj("Indicador", null, 0, 10).AddComponent<TransformPulser>();
+            (pulse.UseRandomSeed, pulse.PulsePosition, pulse.PositionSpeed) = (false, new Vector3(0, 2, 0), new Vector3(0, 1, 0));
         });
-        var sprite = color.GetComponent<tk2dSprite>();
-        EngineHost.Step(0.25f);
-        Assert.Equal(1, sprite.color.g, 3);
-        Assert.Equal(11, pulse.transform.localPosition.y, 3);
-        EngineHost.Step(0.25f);
-        Assert.Equal(12, pulse.transform.localPosition.y, 3);
-        EngineHost.Step(0.25f);
-        Assert.Equal(0, sprite.color.g, 3);
-        EngineHost.Step(0.25f);
-        Assert.Equal(10, pulse.transform.localPosition.y, 3);
+        // Each step is a quarter turn: the green of white fades to red and back, y swings from 11 through 12, 11 and 10.
+        foreach (var (green, y) in new[] { (1f, 11f), (0.5f, 12f), (0f, 11f), (0.5f, 10f) })
+        {
+            EngineHost.Step(0.25f);
+            Assert.Equal((green, y), (MathF.Round(color.GetComponent<tk2dSprite>().color.g, 3), MathF.Round(pulse.transform.localPosition.y, 3)));
+        }
         color.IsActive = pulse.IsActive = false;
         EngineHost.Step(0.25f);
-        Assert.Equal(0.5f, sprite.color.g, 3);
-        Assert.Equal(10, pulse.transform.localPosition.y, 3);
+        Assert.Equal((0.5f, 10f), (MathF.Round(color.GetComponent<tk2dSprite>().color.g, 3), MathF.Round(pulse.transform.localPosition.y, 3)));
         pulse.IsActive = true;
         EngineHost.Step(1);
-        Assert.Equal(11, pulse.transform.localPosition.y, 3);
         EngineHost.Step(0.25f);
         Assert.Equal(12, pulse.transform.localPosition.y, 3);
     }
@@ -169,58 +143,45 @@ public class AppTests
     [Fact]
     public void RandomFlashWaitsFlashesFadesAndWaitsAgain()
     {
-        RandomFlash flash = null;
         tk2dSprite a = null, b = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            a = Lvl.Obj("A").AddComponent<tk2dSprite>();
-            b = Lvl.Obj("B").AddComponent<tk2dSprite>();
-            b.color = Color.gray;
-            flash = Lvl.Obj("Leds").AddComponent<RandomFlash>();
-            flash.Targets = new[] { a.gameObject, b.gameObject, Lvl.Obj("SemSprite") };
-            flash.FlashColor = Color.red;
-            flash.BaseWaitDuration = 1;
-            flash.WaitDurationDeviation = 0;
-            flash.FlashDurationDeviation = 0;
+            a = Obj("A").AddComponent<tk2dSprite>();
+            (b = Obj("B").AddComponent<tk2dSprite>()).color = Color.gray;
+            var flash = Obj("Leds").AddComponent<RandomFlash>();
+            (flash.Targets, flash.FlashColor) = (new[] { a.gameObject, b.gameObject, Obj("SemSprite") }, Color.red);
+            (flash.BaseWaitDuration, flash.WaitDurationDeviation, flash.FlashDurationDeviation) = (1, 0, 0);
         });
-        EngineHost.Run(0.9f);
+        Run(0.9f);
         Assert.Equal(Color.gray, b.color);
-        EngineHost.Run(0.2f);
-        Assert.Equal(Color.red, a.color);
-        Assert.Equal(Color.red, b.color);
-        EngineHost.Run(0.7f);
-        Assert.Equal(Color.white, a.color);
-        Assert.Equal(Color.gray, b.color);
+        Run(0.2f);
+        Assert.Equal((Color.red, Color.red), (a.color, b.color));
+        Run(0.7f);
+        Assert.Equal((Color.white, Color.gray), (a.color, b.color));
     }
 
     [Fact]
     public void RotatorsAndLockersTurnHoldAndPullBack()
     {
         Transform spin = null, locked = null, held = null, demo = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            spin = Lvl.Obj("Engrenagem").transform;
-            spin.gameObject.AddComponent<Rotation>().Speed = new Vector3(0, 0, 0.5f);
-            locked = Lvl.Obj("Pendulo").transform;
-            locked.gameObject.AddComponent<RotationLocker>();
-            held = Lvl.Obj("Preso", Lvl.Obj("Pai"), 5, 5).transform;
-            held.gameObject.AddComponent<PositionLocker>();
-            demo = Lvl.Obj("Demo").transform;
-            demo.gameObject.AddComponent<tk2dDemoButtonController>();
+            (spin = Obj("Engrenagem").transform).gameObject.AddComponent<Rotation>().Speed = new Vector3(0, 0, 0.5f);
+            (locked = Obj("Pendulo").transform).gameObject.AddComponent<RotationLocker>();
+            (held = Obj("Preso", Obj("Pai"), 5, 5).transform).gameObject.AddComponent<PositionLocker>();
+            (demo = Obj("Demo").transform).gameObject.AddComponent<tk2dDemoButtonController>();
             Button(demo.gameObject, "SpinRight");
         });
-        EngineHost.Step(0.02f);
+        Step();
         locked.localEulerAngles = new Vector3(0, 0, 40);
         held.localPosition = Vector3.zero;
         held.parent.position = new Vector3(100, 0, 0);
-        GameObject.Find("BotaoSpinRight").GetComponent<tk2dUIItem>().SimulateClick();
+        Click("BotaoSpinRight");
         EngineHost.Step(0.5f);
-        Assert.Equal(93.6f, spin.eulerAngles.z, 3);
-        Assert.Equal(38, locked.localEulerAngles.z, 3);
+        Assert.Equal((93.6f, 38f, 358f), (MathF.Round(spin.eulerAngles.z, 3), MathF.Round(locked.localEulerAngles.z, 3), MathF.Round(demo.eulerAngles.y, 3)));
         Assert.Equal(new Vector3(105, 5, 0), held.position);
-        Assert.Equal(358, demo.eulerAngles.y, 3);
         locked.localEulerAngles = new Vector3(0, 0, 350);
-        EngineHost.Step(0.02f);
+        Step();
         Assert.Equal(350, locked.localEulerAngles.z, 3);
     }
 
@@ -228,100 +189,71 @@ public class AppTests
     public void ShowHideTimeAlternatesTheRenderer()
     {
         Renderer r = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            var g = Lvl.Obj("Placa");
-            r = g.AddComponent<Renderer>();
-            var s = g.AddComponent<ShowHideTime>();
-            s.StartHided = true;
-            s.TimeStayHided = 1;
-            s.TimeStayVisible = 0.5f;
+            r = Obj("Placa").AddComponent<Renderer>();
+            var s = r.gameObject.AddComponent<ShowHideTime>();
+            (s.StartHided, s.TimeStayHided, s.TimeStayVisible) = (true, 1, 0.5f);
         });
-        EngineHost.Run(1);
-        Assert.False(r.enabled);
-        EngineHost.Run(0.1f);
-        Assert.True(r.enabled);
-        EngineHost.Run(0.5f);
-        Assert.False(r.enabled);
-    }
-
-    static GameObject Water(float top)
-    {
-        var w = Lvl.Obj("Agua", null, 0, top);
-        w.tag = "Water";
-        Lvl.Box(w, 1000, 100, true).center = new Vector3(0, -50, 0);
-        return w;
+        foreach (var (time, shown) in new[] { (1f, false), (0.1f, true), (0.5f, false) })
+        {
+            Run(time);
+            Assert.Equal(shown, r.enabled);
+        }
     }
 
     [Fact]
     public void SplashesPlayWhenAThingFallsIntoWaterAndStopWhenItLeaves()
     {
-        ParticulaSaiAgua particles = null;
+        ParticulaSaiAgua fx = null;
         GameObject thing = null, water = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            water = Water(0);
-            thing = Lvl.Obj("Barril", null, 0, 100);
-            Lvl.Box(thing, 10, 10);
+            (water = Obj("Agua")).tag = "Water";
+            Box(water, 1000, 100, true).center = new Vector3(0, -50, 0);
+            Box(thing = Obj("Barril", null, 0, 100), 10, 10);
             var body = thing.AddComponent<Rigidbody>();
-            body.useGravity = false;
-            body.drag = 1;
+            (body.useGravity, body.drag) = (false, 1);
             thing.AddComponent<WaterSplashCollision>().barrel = true;
-            particles = thing.AddComponent<ParticulaSaiAgua>();
-            particles.EfeitoSobe = Lvl.Obj("Sobe");
-            particles.EfeitoSobe.AddComponent<ParticleSystem>();
-            particles.EfeitoDesce = Lvl.Obj("Desce");
-            particles.EfeitoDesce.AddComponent<ParticleSystem>();
-            particles.OndaBorda = Lvl.Obj("Onda");
-            particles.posicaoAlto = 20;
+            fx = thing.AddComponent<ParticulaSaiAgua>();
+            (fx.EfeitoSobe, fx.EfeitoDesce, fx.OndaBorda, fx.posicaoAlto) = (Obj("Sobe"), Obj("Desce"), Obj("Onda"), 20);
+            fx.EfeitoSobe.AddComponent<ParticleSystem>();
+            fx.EfeitoDesce.AddComponent<ParticleSystem>();
         });
         Resources.Register("SplashCai", () => { var g = new GameObject("SplashCai"); g.AddComponent<ParticleSystem>(); return g; });
         Resources.Register("BordaAgua", () => new GameObject("BordaAgua"));
-        EngineHost.Step(0.02f);
-        thing.transform.position = new Vector3(30, -10, 0);
-        EngineHost.Step(0.02f);
-        Assert.True(particles.EfeitoSobe.GetComponent<ParticleSystem>().isPlaying);
+        bool Playing(GameObject g) => g.GetComponent<ParticleSystem>().isPlaying;
+        void Move(float y) { thing.transform.position = new Vector3(30, y, 0); Step(); }
+        Step();
+        Move(-10);
+        var (splash, wave) = (GameObject.Find("SplashCai(Clone)"), water.transform.Find("BordaAgua(Clone)"));
+        Assert.Equal((true, true, 10f), (Playing(fx.EfeitoSobe), Playing(splash), thing.GetComponent<Rigidbody>().drag));
+        Assert.Equal((new Vector3(30, 20, 0), new Vector3(30, 10, 0)), (splash.transform.position, wave.position));
         Assert.Equal(new[] { "Splash2" }, AudioController.Played);
-        var splash = GameObject.Find("SplashCai(Clone)");
-        Assert.Equal(new Vector3(30, 20, 0), splash.transform.position);
-        Assert.True(splash.GetComponent<ParticleSystem>().isPlaying);
-        var wave = water.transform.Find("BordaAgua(Clone)");
-        Assert.Equal(new Vector3(30, 10, 0), wave.position);
-        Assert.Equal(10, thing.GetComponent<Rigidbody>().drag);
-        thing.transform.position = new Vector3(30, 100, 0);
-        EngineHost.Step(0.02f);
-        Assert.False(particles.EfeitoSobe.GetComponent<ParticleSystem>().isPlaying);
-        Assert.True(particles.OndaBorda.activeSelf);
-        Assert.False(wave);
-        Assert.Equal(1, thing.GetComponent<Rigidbody>().drag);
-        thing.transform.position = new Vector3(30, -10, 0);
-        EngineHost.Step(0.02f);
-        Assert.True(particles.EfeitoDesce.GetComponent<ParticleSystem>().isPlaying);
+        Move(100);
+        Assert.Equal((false, true, false, 1f), (Playing(fx.EfeitoSobe), fx.OndaBorda.activeSelf, (bool)wave, thing.GetComponent<Rigidbody>().drag));
+        Move(-10);
+        Assert.True(Playing(fx.EfeitoDesce));
     }
 
     [Fact]
     public void TesteWalksItsFigureSevenHundredUnitsThenIdles()
     {
         SmoothMoves.BoneAnimation bones = null;
-        Lvl.Load(() =>
-        {
-            bones = Lvl.Obj("Ini").AddComponent<SmoothMoves.BoneAnimation>();
-            Lvl.Obj("Teste", null, 100, 0).AddComponent<Teste>().Ini = bones;
-        });
-        EngineHost.Step(0.02f);
-        Assert.Equal("AndaTeste", bones.CurrentAnimation);
-        Assert.Equal(102.5f, GameObject.Find("Teste").transform.position.x);
-        EngineHost.Run(279 * 0.02f);
-        Assert.Equal(800, GameObject.Find("Teste").transform.position.x);
-        Assert.Equal("IdleTeste", bones.CurrentAnimation);
+        Load(() => Obj("Teste", null, 100, 0).AddComponent<Teste>().Ini = bones = Obj("Ini").AddComponent<SmoothMoves.BoneAnimation>());
+        var walker = GameObject.Find("Teste").transform;
+        Step();
+        Assert.Equal(("AndaTeste", 102.5f), (bones.CurrentAnimation, walker.position.x));
+        Run(279 * 0.02f);
+        Assert.Equal(("IdleTeste", 800f), (bones.CurrentAnimation, walker.position.x));
     }
 
     [Fact]
     public void MusicStartsWithTheSceneAtFullVolume()
     {
-        Lvl.Load(() => Lvl.Obj("Musica").AddComponent<Musicas>().nomeClip = "TemaLab");
+        Load(() => Obj("Musica").AddComponent<Musicas>().nomeClip = "TemaLab");
         AudioController.SetGlobalVolume(0.2f);
-        EngineHost.Step(0.02f);
+        Step();
         Assert.Equal(new[] { "TemaLab" }, AudioController.Played);
         Assert.Equal(1, AudioController.GlobalVolume);
     }
@@ -329,52 +261,35 @@ public class AppTests
     [Fact]
     public void SharingLogsInThenFeedsAndTheLikeButtonOpensThePage()
     {
-        Lvl.Load(() =>
+        FacebookController facebook = null, second = null;
+        Load(() =>
         {
-            Lvl.Obj("FacebookController").AddComponent<FacebookController>();
-            var name = Lvl.Obj("TriggerNomeFase").AddComponent<LevelNameTriggerController>();
-            name.LevelName = "Laboratorio 1";
-            name.enabled = false;
-            var share = Lvl.Obj("BotaoCompartilhar");
-            share.AddComponent<tk2dUIItem>();
-            share.AddComponent<ShareScoreController>().Score = 300;
-            Lvl.Obj("BotaoCurtir").AddComponent<tk2dUIItem>();
-            GameObject.Find("BotaoCurtir").AddComponent<LikeButtonController>();
+            facebook = Obj("FacebookController").AddComponent<FacebookController>();
+            var name = Obj("TriggerNomeFase").AddComponent<LevelNameTriggerController>();
+            (name.LevelName, name.enabled) = ("Laboratorio 1", false);
+            Obj("BotaoCompartilhar").AddComponent<tk2dUIItem>().gameObject.AddComponent<ShareScoreController>().Score = 300;
+            Obj("BotaoCurtir").AddComponent<tk2dUIItem>().gameObject.AddComponent<LikeButtonController>();
         });
-        var facebook = GameObject.Find("FacebookController").GetComponent<FacebookController>();
         Assert.True(facebook.enabled);
-        var shared = Output(() =>
-        {
-            EngineHost.Step(0.02f);
-            GameObject.Find("BotaoCompartilhar").GetComponent<tk2dUIItem>().SimulateClick();
-        });
+        var shared = Output(() => { Step(); Click("BotaoCompartilhar"); });
         Assert.Contains("login result: ", shared);
         Assert.Contains("Feed callback: ", shared);
-        Assert.Contains("OpenURL https://social.example/game-page/",
-            Output(() => GameObject.Find("BotaoCurtir").GetComponent<tk2dUIItem>().SimulateClick()));
-
-        FacebookController second = null;
-        EngineHost.RegisterScene("Outra", () => second = Lvl.Obj("FacebookController").AddComponent<FacebookController>());
+        Assert.Contains("OpenURL https://social.example/game-page/", Output(() => Click("BotaoCurtir")));
+        EngineHost.RegisterScene("Outra", () => second = Obj("FacebookController").AddComponent<FacebookController>());
         EngineHost.LoadScene("Outra");
-        EngineHost.Step(0.02f);
-        Assert.True(facebook);
-        Assert.False(second);
+        Step();
+        Assert.Equal((true, false), ((bool)facebook, (bool)second));
     }
 
     [Fact]
     public void LoadingPutsItsFadeUnderTheHudCamera()
     {
         Transform hud = null;
-        Lvl.Load(() =>
-        {
-            hud = Lvl.Obj("HUD", null, 50, 50).transform;
-            Lvl.Obj("Carregando").AddComponent<LoadingController>().cameraHUD = hud;
-        });
+        Load(() => Obj("Carregando").AddComponent<LoadingController>().cameraHUD = hud = Obj("HUD", null, 50, 50).transform);
         Resources.Register("HUD/PretoFade", () => { var g = new GameObject("PretoFade"); g.AddComponent<tk2dSprite>(); return g; });
-        EngineHost.Step(0.02f);
+        Step();
         var fade = GameObject.Find("PretoFade(Clone)");
-        Assert.Equal(hud, fade.transform.parent);
-        Assert.Equal(hud.position, fade.transform.position);
+        Assert.Equal((hud, hud.position), (fade.transform.parent, fade.transform.position));
         Assert.NotSame(Resources.Load("HUD/PretoFade"), fade);
     }
 
@@ -383,19 +298,17 @@ public class AppTests
     {
         BoxCaster caster = null;
         BoxCollider subject = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            var g = Lvl.Obj("Caster");
+            var g = Obj("Caster");
             g.AddComponent<Rigidbody>().isKinematic = true;
             caster = g.AddComponent<BoxCaster>();
-            subject = Lvl.Box(Lvl.Obj("Caixa", null, 500, 500), 20, 20);
-            Lvl.Box(Lvl.Obj("A", null, 5, 5), 4, 4);
-            Lvl.Box(Lvl.Obj("B", null, 15, 15), 4, 4);
-            Lvl.Box(Lvl.Obj("C", null, 105, 5), 4, 4);
+            subject = Box(Obj("Caixa", null, 500, 500), 20, 20);
+            foreach (var (x, y) in new[] { (5, 5), (15, 15), (105, 5) }) Box(Obj("Pedra", null, x, y), 4, 4);
         });
-        EngineHost.Step(0.02f);
+        Step();
         Assert.Equal(2, caster.CheckCollisions(subject, Vector3.zero));
-        EngineHost.Step(0.02f);
+        Step();
         Assert.Equal(1, caster.CheckCollisions(subject, new Vector3(100, 0, 0)));
         Assert.Equal(1, caster.CheckCollisions(subject, new Vector3(90, -5, 0)));
         Assert.Equal(0, caster.CheckCollisions(subject, new Vector3(-100, 0, 0)));

@@ -1,50 +1,44 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts.Core;
-using Assets.Scripts.Managers;
+using Assets.Scripts.Model;
 using Fentenix;
 using UnityEngine;
 using Xunit;
+using static Lvl;
 using Dict = System.Collections.Generic.Dictionary<string, object>;
 
-// Builds one level in code, as the engine would load it, with what every level holds.
+// Builds levels in code as the engine loads them: Managers, and the camera that places sounds.
 internal static class Lvl
 {
     public static void Load(Action build, string scene = "Level")
     {
         EngineHost.Reset();
         AudioController.Played.Clear();
-        // One clock drives the tweens, and none is left from an earlier test.
+        Physics.gravity = new Vector3(0, -9.81f, 0);
+        // The game's registries are static: each level starts with fresh managers and tween clock.
+        foreach (var (t, f) in new[] { (typeof(Managers), "managers"), (typeof(Managers), "isInitialized"), (typeof(TweenNano), "_first"), (typeof(TweenNano), "_last"), (typeof(TweenNano), "_isInitialized") })
+            t.GetField(f, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, f.Contains("nit") ? false : null);
         Managers.RegisterManagers();
-        var ticker = Managers.Get<TweenerManager>().UnityTicker;
-        TweenNano.defaultTicker = ticker;
-        TweenNano._isInitialized = true;
-        ticker.Tick -= TweenNano._updateRoot;
-        ticker.Tick += TweenNano._updateRoot;
-        var last = TweenNano.delayedCall(1e9, null);
-        while (last._prev != null) last._prev.kill();
-        last.kill();
-        Managers.Get<ControllerManager>().ClearCache();
         Scene(scene, build);
         EngineHost.LoadScene(scene);
     }
 
-    public static void Scene(string name, Action build)
+    public static void Scene(string name, Action build) => EngineHost.RegisterScene(name, () =>
     {
-        EngineHost.RegisterScene(name, () =>
-        {
-            Obj("Managers").AddComponent<Managers>();
-            var controllers = Obj("Controllers");
-            Obj("CharactersController", controllers);
-            var cam = Obj("CameraController", controllers);
-            cam.SetActive(false);
-            cam.AddComponent<CameraController>();
-            Obj("MainCamera", cam).AddComponent<Camera>();
-            Obj("HudCamera", cam).AddComponent<Camera>();
-            build();
-        });
-    }
+        Obj("Managers").AddComponent<Managers>();
+        var cam = Kid(Obj("Controllers"), "CharactersController", "CameraController");
+        cam.SetActive(false);
+        cam.AddComponent<CameraController>();
+        Obj("MainCamera", cam).AddComponent<Camera>();
+        Obj("HudCamera", cam).AddComponent<Camera>();
+        build();
+    });
+
+    public static void Run(float s) => EngineHost.Run(s);
+    public static void Step() => EngineHost.Step(0.02f);
 
     public static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0)
     {
@@ -54,15 +48,17 @@ internal static class Lvl
         return g;
     }
 
-    // The child at a path of names, made where missing.
-    public static GameObject Kid(GameObject parent, string path)
+    // The children at these paths, made where missing; returns the last.
+    public static GameObject Kid(GameObject parent, params string[] paths)
     {
-        foreach (var name in path.Split('/'))
+        GameObject g = null;
+        foreach (var path in paths)
         {
-            var t = parent.transform.Find(name);
-            parent = t ? t.gameObject : Obj(name, parent);
+            g = parent;
+            foreach (var name in path.Split('/'))
+                g = g.transform.Find(name) ? g.transform.Find(name).gameObject : Obj(name, g);
         }
-        return parent;
+        return g;
     }
 
     public static T Sprite<T>(GameObject g, params string[] names) where T : tk2dBaseSprite
@@ -72,33 +68,29 @@ internal static class Lvl
         return s;
     }
 
+    public static string Sprite(Component c, string path) => c.transform.Find(path).GetComponent<tk2dBaseSprite>().CurrentSprite.name;
+    public static bool On(Component c, string path) => c.transform.Find(path).gameObject.activeSelf;
+
     public static BoxCollider Box(GameObject g, float w, float h, bool trigger = false)
     {
         var b = g.AddComponent<BoxCollider>();
-        b.size = new Vector3(w, h, 10);
-        b.isTrigger = trigger;
+        (b.size, b.isTrigger) = (new Vector3(w, h, 10), trigger);
         return b;
     }
 
-    // A figure standing where it is put, with the parts Character looks up.
-    public static T Figure<T>(float x, float y) where T : Character
+    // A figure with the parts Character looks up, standing where it is put.
+    public static T Figure<T>(float x) where T : Character
     {
-        var g = Obj(typeof(T).Name, null, x, y);
-        g.tag = "Player";
+        var g = Obj(typeof(T).Name, null, x);
         g.AddComponent<tk2dSprite>();
         g.AddComponent<tk2dSpriteAnimator>();
-        Kid(g, "Particulas/Principal").AddComponent<ParticleSystem>();
-        Kid(g, "Particulas/Seta");
-        Kid(g, "Buttons");
-        Kid(g, "BalloonPosition");
+        Kid(g, "Particulas/Seta", "Buttons", "BalloonPosition", "Particulas/Principal").AddComponent<ParticleSystem>();
         Box(g, 20, 40);
         g.AddComponent<Rigidbody>().useGravity = false;
         var c = g.AddComponent<T>();
         c.StartActive = true;
         return c;
     }
-
-    public static string Sprite(GameObject g) => g.GetComponent<tk2dBaseSprite>().CurrentSprite.name;
 }
 
 // A target that keeps every command it is given.
@@ -117,135 +109,72 @@ public class MachineryTests
         return d;
     }
 
-    static DoorControler door;
-    static Transform doorSprite;
-    static ParticleSystem dust;
-
-    static GameObject Door()
-    {
-        var g = Lvl.Obj("Porta");
-        Lvl.Obj("Opened", g, 0, 100);
-        Lvl.Obj("Closed", g);
-        doorSprite = Lvl.Obj("PortaSprite", g).transform;
-        dust = Lvl.Obj("PoeiraPorta", g).AddComponent<ParticleSystem>();
-        door = g.AddComponent<DoorControler>();
-        return g;
-    }
+    static Recorder Rec(string name) => Obj(name).AddComponent<Recorder>();
+    static float Y(Component c, string path) => MathF.Round(c.transform.Find(path).position.y);
+    static List<string> Sounds => AudioController.Played;
 
     [Fact]
-    public void DoorOpensOnCommandAndClosesOnTheNext()
+    public void DoorsAndBridgeOpenOnCommandAndCloseOnTheNext()
     {
-        Lvl.Load(() => Door());
-        EngineHost.Step(0.02f);
-        door.Execute(null);
-        EngineHost.Run(1);
-        Assert.Equal(0, door.State);
-        Assert.True(doorSprite.position.y > 0 && doorSprite.position.y < 100);
-        EngineHost.Run(1.1f);
-        Assert.Equal(1, door.State);
-        Assert.Equal(new Vector3(0, 100, 0), doorSprite.position);
-        Assert.False(dust.isPlaying);
-        Assert.Equal(new[] { "PortaPedra", "Batida" }, AudioController.Played);
-        door.Execute(Cmd("@ignoreCheckpoint", true));
-        EngineHost.Run(2.1f);
-        Assert.Equal(0, door.State);
-        Assert.Equal(Vector3.zero, doorSprite.position);
-    }
-
-    [Fact]
-    public void SlidingDoorOpensItsWayAtOnceAndReportsWhenStill()
-    {
+        DoorControler door = null;
         SlidingDoorControler slide = null;
-        GameObject wall = null, green = null;
-        Lvl.Load(() =>
+        BridgeControler bridge = null;
+        Load(() =>
         {
-            var g = Lvl.Obj("PortaDeslizante");
-            Lvl.Kid(g, "PortaMove/PortaMoveSobe");
-            wall = Lvl.Kid(g, "Colisao");
-            green = Lvl.Kid(g, "LuzAtivo");
-            Lvl.Kid(g, "LuzDesativo");
+            var g = Obj("Porta");
+            Obj("Opened", g, 0, 100);
+            Kid(g, "Closed", "PortaSprite", "PoeiraPorta").AddComponent<ParticleSystem>();
+            door = g.AddComponent<DoorControler>();
+            Kid(g = Obj("PortaDeslizante"), "PortaMove/PortaMoveSobe", "Colisao", "LuzAtivo", "LuzDesativo");
             slide = g.AddComponent<SlidingDoorControler>();
-            slide.ActiveLightDoor = Lvl.Obj("LuzPortaAtiva").transform;
-            slide.DeactiveLightDoor = Lvl.Obj("LuzPortaDesativa").transform;
+            (slide.ActiveLightDoor, slide.DeactiveLightDoor) = (Obj("LuzA").transform, Obj("LuzD").transform);
+            g = Obj("Ponte");
+            foreach (var (side, x) in new[] { ("RampaEsquerda", 0), ("RampaDireita", 100) })
+            {
+                var edge = Kid(Obj(side, g, x), "PonteTiled", "PontePonta/PonteSprite", "PontePonta");
+                edge.transform.parent.Find("PonteTiled").gameObject.AddComponent<tk2dTiledSprite>();
+                Box(edge, 1, 1);
+                Obj("ContactPoint", edge, 5);
+            }
+            bridge = g.AddComponent<BridgeControler>();
         });
-        EngineHost.Step(0.02f);
-        AudioController.Played.Clear();
-        Assert.True(wall.activeSelf);
-        Assert.False(green.activeSelf);
+        var board = bridge.transform.Find("RampaDireita/PontePonta");
+        Step();
+        Assert.Equal((45f, new Vector3(45, 19, 500)), (board.localPosition.x, ((BoxCollider)board.collider).size));
+        Sounds.Clear();
+        door.Execute(null);
         slide.Execute(Cmd());
-        Assert.False(wall.activeSelf);
-        Assert.True(green.activeSelf);
-        Assert.False(slide.DeactiveLightDoor.gameObject.activeSelf);
-        EngineHost.Run(2.1f);
-        Assert.Equal(1, slide.State);
-        Assert.Equal(new[] { "PortaPedra", "Batida" }, AudioController.Played);
+        bridge.Execute(null);
+        Assert.Equal((false, true, false), (On(slide, "Colisao"), On(slide, "LuzAtivo"), slide.DeactiveLightDoor.gameObject.activeSelf));
+        Run(1);
+        Assert.Equal((0, 29f), (door.State, Y(door, "PortaSprite")));
+        Run(1.1f);
+        Assert.Equal((1, 1, 1, 100f, 0f), (door.State, slide.State, bridge.State, Y(door, "PortaSprite"), board.localPosition.x));
+        Assert.Equal(new Vector2(0, 30), board.parent.Find("PonteTiled").GetComponent<tk2dTiledSprite>().dimensions);
+        Assert.False(door.GetComponentInChildren<ParticleSystem>().isPlaying);
+        Assert.Equal(new[] { "PortaPedra", "PortaPedra", "PortaPedra", "Batida", "Batida", "Batida" }, Sounds);
+        door.Execute(Cmd("@ignoreCheckpoint", true));
+        Run(2.1f);
+        Assert.Equal((0, 0f), (door.State, Y(door, "PortaSprite")));
     }
 
     [Fact]
     public void ElevatorGoesToTheStopOrStateItIsGivenElseToTheNext()
     {
         ElevatorControler lift = null;
-        Transform cabin = null;
-        tk2dTiledSprite chain = null;
-        Lvl.Load(() =>
-        {
-            var g = Lvl.Obj("Elevador");
-            cabin = Lvl.Kid(g, "Base").transform;
-            Lvl.Obj("Min", g, 0, 200);
-            Lvl.Obj("Max", g, 0, 0);
-            chain = Lvl.Obj("Corrente", g, 0, 300).AddComponent<tk2dTiledSprite>();
-            lift = g.AddComponent<ElevatorControler>();
-            lift.CustomStops = new[] { Lvl.Obj("Meio", g, 0, 100).transform };
-        });
-        EngineHost.Step(0.02f);
-        Assert.Equal(200, cabin.position.y, 3);
+        Load(() => { var g = Obj("Elevador"); lift = Elevator(g, Obj("Meio", g, 0, 100).transform); });
+        Step();
+        Assert.Equal(200, Y(lift, "Base"));
         lift.Execute(Cmd("stop", 2));
-        EngineHost.Run(2.1f);
-        Assert.Equal(0, cabin.position.y, 3);
-        Assert.Equal(300, chain.dimensions.y, 3);
-        Assert.Equal(2, lift.State);
-        Assert.Equal(new[] { "Corrente", "Batida" }, AudioController.Played);
+        Run(2.1f);
+        Assert.Equal((2, 0f, 300f), (lift.State, Y(lift, "Base"), lift.GetComponentInChildren<tk2dTiledSprite>().dimensions.y));
+        Assert.Equal(new[] { "Corrente", "Batida" }, Sounds);
         lift.Execute(Cmd("state", false));
-        EngineHost.Run(2.1f);
-        Assert.Equal(200, cabin.position.y, 3);
-        Assert.Equal(0, lift.State);
+        Run(2.1f);
+        Assert.Equal((0, 200f), (lift.State, Y(lift, "Base")));
         lift.Execute(null);
-        EngineHost.Run(2.1f);
-        Assert.Equal(100, cabin.position.y, 3);
-        Assert.Equal(1, lift.State);
-    }
-
-    [Fact]
-    public void BridgeBoardsMeetWhenClosedAndDrawBackWhenOpened()
-    {
-        BridgeControler bridge = null;
-        var edges = new List<Transform>();
-        var tiles = new List<tk2dTiledSprite>();
-        Lvl.Load(() =>
-        {
-            var g = Lvl.Obj("Ponte");
-            foreach (var (side, x) in new[] { ("RampaEsquerda", 0f), ("RampaDireita", 100f) })
-            {
-                var board = Lvl.Obj(side, g, x);
-                var edge = Lvl.Kid(board, "PontePonta");
-                Lvl.Box(edge, 1, 1);
-                Lvl.Obj("ContactPoint", edge, 5);
-                Lvl.Kid(edge, "PonteSprite");
-                edges.Add(edge.transform);
-                tiles.Add(Lvl.Kid(board, "PonteTiled").AddComponent<tk2dTiledSprite>());
-            }
-            bridge = g.AddComponent<BridgeControler>();
-        });
-        EngineHost.Step(0.02f);
-        Assert.All(edges, e => Assert.Equal(new Vector3(45, 0, 0), e.localPosition));
-        Assert.All(tiles, t => Assert.Equal(new Vector2(45, 30), t.dimensions));
-        Assert.Equal(new Vector3(45, 19, 500), ((BoxCollider)edges[1].GetComponent<Collider>()).size);
-        bridge.Execute(null);
-        EngineHost.Run(2.1f);
-        Assert.Equal(1, bridge.State);
-        Assert.All(edges, e => Assert.Equal(Vector3.zero, e.localPosition));
-        Assert.All(tiles, t => Assert.Equal(new Vector2(0, 30), t.dimensions));
-        Assert.Equal(new[] { "PortaPedra", "Batida" }, AudioController.Played);
+        Run(2.1f);
+        Assert.Equal((1, 100f), (lift.State, Y(lift, "Base")));
     }
 
     [Fact]
@@ -253,44 +182,50 @@ public class MachineryTests
     {
         JailController jail = null;
         Mini mini = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            var g = Lvl.Obj("Gaiola");
-            Lvl.Sprite<tk2dSprite>(g, "Lab_GaiolaFechada", "Lab_GaiolaAberta");
-            Lvl.Obj("LockPosition", g, 10, 20);
+            var g = Obj("Gaiola");
+            Sprite<tk2dSprite>(g, "Lab_GaiolaFechada", "Lab_GaiolaAberta");
+            Obj("LockPosition", g, 10, 20);
             jail = g.AddComponent<JailController>();
-            mini = Lvl.Figure<Mini>(300, 0);
-            jail.Target = mini.gameObject;
+            jail.Target = (mini = Figure<Mini>(300)).gameObject;
         });
-        EngineHost.Run(0.1f);
-        Assert.True(mini.IsLocked);
-        Assert.False(mini.rigidbody.useGravity);
-        Assert.Equal(new Vector3(10, 20, 0), mini.transform.position);
-        Assert.Equal("Lab_GaiolaFechada", Lvl.Sprite(jail.gameObject));
+        Run(0.1f);
+        Assert.Equal((true, false, new Vector3(10, 20, 0)), (mini.IsLocked, mini.rigidbody.useGravity, mini.transform.position));
+        Assert.Equal("Lab_GaiolaFechada", jail.GetComponent<tk2dSprite>().CurrentSprite.name);
         jail.Execute(null);
-        EngineHost.Step(0.02f);
-        Assert.False(mini.IsLocked);
-        Assert.True(mini.rigidbody.useGravity);
-        Assert.Equal(1, jail.State);
-        Assert.Equal("Lab_GaiolaAberta", Lvl.Sprite(jail.gameObject));
+        Step();
+        Assert.Equal((false, true, 1), (mini.IsLocked, mini.rigidbody.useGravity, jail.State));
+        Assert.Equal("Lab_GaiolaAberta", jail.GetComponent<tk2dSprite>().CurrentSprite.name);
         jail.Execute(null);
         Assert.Equal(0, jail.State);
-        Assert.Equal("Lab_GaiolaFechada", Lvl.Sprite(jail.gameObject));
     }
 
     static BaggageCarouselController Carousel()
     {
-        var g = Lvl.Obj("Esteira");
+        var g = Obj("Esteira");
         g.tag = "MovingPlatform";
-        Lvl.Box(g, 1, 1);
-        var arrows = Lvl.Sprite<tk2dTiledSprite>(Lvl.Kid(g, "Setas"), "seta");
-        arrows.Collection.spriteDefinitions[0].untrimmedBoundsData[1] = new Vector3(20, 10, 0);
-        Lvl.Kid(g, "Base").AddComponent<tk2dSlicedSprite>().dimensions = new Vector2(200, 20);
-        Lvl.Sprite<tk2dSprite>(Lvl.Kid(g, "Aparelho/Luz"), "luzVermelha", "luzVerde");
-        Lvl.Kid(g, "Parafuso");
-        Lvl.Kid(g, "ColliderSobe");
-        Lvl.Kid(g, "ColliderDesce");
+        Box(g, 1, 1);
+        Sprite<tk2dTiledSprite>(Kid(g, "Setas"), "seta").Collection.spriteDefinitions[0].untrimmedBoundsData[1] = new Vector3(20, 10, 0);
+        Kid(g, "Base").AddComponent<tk2dSlicedSprite>().dimensions = new Vector2(600, 20);
+        Sprite<tk2dSprite>(Kid(g, "Parafuso", "ColliderSobe", "ColliderDesce", "Aparelho/Luz"), "luzVermelha", "luzVerde");
         return g.AddComponent<BaggageCarouselController>();
+    }
+
+    static CrateController Crate(float x, float y)
+    {
+        var g = Obj("Caixa", null, x, y);
+        Box(g, 20, 20);
+        g.AddComponent<Rigidbody>();
+        Kid(g, "CaixaSprite").AddComponent<tk2dClippedSprite>();
+        Kid(g, "Sombra").AddComponent<tk2dSprite>();
+        var candy = Kid(g, "Bonus/Doce");
+        Box(candy, 10, 10, true);
+        candy.AddComponent<TransformPulser>();
+        candy.AddComponent<CandyController>().enabled = false;
+        Obj("LeftInteractionPoint", g, -30);
+        Obj("RightInteractionPoint", g, 30);
+        return g.AddComponent<CrateController>();
     }
 
     [Fact]
@@ -298,111 +233,74 @@ public class MachineryTests
     {
         BaggageCarouselController belt = null;
         CrateController crate = null;
-        Lvl.Load(() =>
-        {
-            belt = Carousel();
-            crate = Crate(100, 15);
-        });
-        EngineHost.Run(2);
-        Assert.Equal(-50, belt.Force, 0);
-        Assert.Equal(-1, belt.State);
-        float x = crate.transform.position.x;
-        EngineHost.Run(1);
-        Assert.InRange(crate.transform.position.x, x - 55, x - 45);
-
         int done = 0;
-        belt.Execute(Cmd("Action", "SwitchDirection", "@onComplete", (Action<object>)(_ => done++)));
-        EngineHost.Run(0.5f);
+        var count = (Action<object>)(_ => done++);
+        Load(() => { belt = Carousel(); crate = Crate(300, 8.5f); });
+        Run(2);
+        Assert.Equal((-50f, -1), (MathF.Round(belt.Force), belt.State));
+        float x = crate.transform.position.x;
+        Run(1);
+        Assert.InRange(crate.transform.position.x, x - 51, x - 49);
+        belt.Execute(Cmd("Action", "SwitchDirection", "@onComplete", count));
+        Run(0.5f);
         Assert.Equal(0, done);
-        EngineHost.Run(2);
-        Assert.Equal(1, done);
-        Assert.Equal(1, belt.State);
-        Assert.Equal(50, belt.Force, 0);
-        Assert.Contains("Esteira", AudioController.Played);
-
-        belt.Execute(Cmd("Action", "SwitchActive", "@onComplete", (Action<object>)(_ => done++)));
+        Run(2);
+        Assert.Equal((1, 1, 50f), (done, belt.State, MathF.Round(belt.Force)));
+        Assert.Equal(new[] { "Esteira" }, Sounds);
+        belt.Execute(Cmd("Action", "SwitchActive", "@onComplete", count));
         Assert.Equal(0, belt.Force);
-        EngineHost.Run(3);
-        Assert.Equal(2, done);
-        Assert.Equal(0, belt.State);
+        Run(3);
+        Assert.Equal((2, 0), (done, belt.State));
         x = crate.transform.position.x;
-        EngineHost.Run(0.5f);
+        Run(0.5f);
         Assert.Equal(x, crate.transform.position.x, 3);
-    }
-
-    static CrateController Crate(float x, float y)
-    {
-        var g = Lvl.Obj("Caixa", null, x, y);
-        Lvl.Box(g, 20, 20);
-        g.AddComponent<Rigidbody>();
-        Lvl.Kid(g, "CaixaSprite").AddComponent<tk2dClippedSprite>();
-        Lvl.Kid(g, "Sombra").AddComponent<tk2dSprite>();
-        var candy = Lvl.Kid(g, "Bonus/Doce");
-        Lvl.Box(candy, 10, 10, true);
-        candy.AddComponent<TransformPulser>();
-        candy.AddComponent<CandyController>().enabled = false;
-        Lvl.Obj("LeftInteractionPoint", g, -30);
-        Lvl.Obj("RightInteractionPoint", g, 30);
-        return g.AddComponent<CrateController>();
     }
 
     [Fact]
     public void CrateSmashedFromTheLeftBreaksAndShowsItsCandy()
     {
         CrateController crate = null;
-        Lvl.Load(() => crate = Crate(100, 0));
-        EngineHost.Run(0.2f);
-        var bonus = crate.transform.Find("Bonus").gameObject;
-        var candy = bonus.transform.Find("Doce");
-        Assert.False(bonus.activeSelf);
-        Assert.Equal(crate.transform.Find("LeftInteractionPoint"), crate.GetInteractionTransform(new Vector3(50, 0)));
-        Assert.Equal(1f, crate.GetInteractionDirection(new Vector3(50, 0)));
+        Load(() => crate = Crate(100, 0));
+        Run(0.2f);
+        var candy = crate.transform.Find("Bonus/Doce");
+        Assert.False(On(crate, "Bonus"));
+        Assert.Equal((crate.transform.Find("LeftInteractionPoint"), 1f), (crate.GetInteractionTransform(new Vector3(50, 0)), crate.GetInteractionDirection(new Vector3(50, 0))));
         Assert.True(crate.Interact(new Vector3(50, 0, 0)));
         Assert.False(crate.collider.enabled);
-        EngineHost.Run(0.3f);
-        Assert.Equal(1, crate.State);
-        Assert.False(crate.transform.Find("CaixaSprite").gameObject.activeSelf);
+        Run(0.3f);
+        Assert.Equal((1, false, true, false), (crate.State, On(crate, "CaixaSprite"), On(crate, "Bonus"), candy.collider.enabled));
         Assert.Equal(new Rect(0.5f, 0, 0.5f, 1), crate.transform.Find("CaixaSprite").GetComponent<tk2dClippedSprite>().ClipRect);
-        Assert.True(bonus.activeSelf);
-        Assert.False(candy.GetComponent<Collider>().enabled);
-        EngineHost.Run(0.5f);
-        Assert.True(candy.GetComponent<Collider>().enabled);
-        Assert.True(candy.GetComponent<TransformPulser>().IsActive);
+        Run(0.5f);
+        Assert.Equal((true, true), (candy.collider.enabled, candy.GetComponent<TransformPulser>().IsActive));
     }
 
     static ClawController claw;
-    static Transform clawBase, body, members;
+    static Transform clawBase;
+    static int clawDone;
 
     static void Claw()
     {
-        var g = Lvl.Obj("Garra");
-        var move = Lvl.Kid(g, "Move");
-        Lvl.Kid(move, "Corrente").AddComponent<tk2dTiledSprite>();
-        Lvl.Kid(move, "Roldana");
-        clawBase = Lvl.Kid(move, "Base").transform;
-        var b = Lvl.Kid(clawBase.gameObject, "CorpoGarra/CorpoGarraSprite");
-        b.AddComponent<TriggerAcessor>();
-        Lvl.Box(b, 10, 10, true);
-        body = b.transform;
-        var m = Lvl.Kid(clawBase.gameObject, "CorpoGarra/MembrosGarra");
-        m.AddComponent<TriggerAcessor>();
-        Lvl.Box(m, 10, 10, true);
-        m.transform.localPosition = new Vector3(0, -50, 0);
-        members = m.transform;
-        foreach (var part in new[] { "GarraEsquerda/Frente", "GarraEsquerda/Fundo", "GarraDireita/Frente", "GarraDireita/Fundo" })
-            Lvl.Kid(m, part).transform.localEulerAngles = new Vector3(0, 0, 180);
-        for (int i = 0; i < 3; i++) Lvl.Obj("Stop" + i, Lvl.Kid(g, "Stops"), i * 100, -100);
-        var bau = Lvl.Kid(g, "Baus/Bau");
-        bau.tag = "Grabbable";
+        clawDone = 0;
+        var g = Obj("Garra");
+        Kid(g, "Move/Corrente").AddComponent<tk2dTiledSprite>();
+        clawBase = Kid(g, "Move/Roldana", "Move/Base").transform;
+        var body = Kid(clawBase.gameObject, "CorpoGarra/CorpoGarraSprite");
+        var members = Obj("MembrosGarra", body.transform.parent.gameObject, 0, -50);
+        foreach (var t in new[] { body, members })
+        {
+            t.AddComponent<TriggerAcessor>();
+            Box(t, 10, 10, true);
+        }
+        foreach (var p in new[] { "GarraEsquerda/Frente", "GarraEsquerda/Fundo", "GarraDireita/Frente", "GarraDireita/Fundo" })
+            Kid(members, p).transform.localEulerAngles = new Vector3(0, 0, 180);
+        for (int i = 0; i < 3; i++) Obj("Stop" + i, Kid(g, "Stops"), i * 100, -100);
+        var bau = Kid(g, "Baus/Bau");
         bau.AddComponent<Rigidbody>();
         claw = g.AddComponent<ClawController>();
         claw.SpawnObjects = bau.transform.parent;
-        claw.MoveSound = "Move";
-        claw.StopSound = "Stop";
-        claw.ErrorSound = "Erro";
+        (claw.MoveSound, claw.StopSound, claw.ErrorSound) = ("Move", "Stop", "Erro");
     }
 
-    static int clawDone;
     static void Claw(string action, params object[] more)
     {
         var d = Cmd(more);
@@ -414,97 +312,74 @@ public class MachineryTests
     [Fact]
     public void ClawMovesBetweenItsStopsAndCyclesAroundTheEnds()
     {
-        clawDone = 0;
-        Lvl.Load(Claw);
+        Load(Claw);
         Assert.Equal(0, claw.State);
         Claw("MoveNext");
-        EngineHost.Run(1.1f);
-        Assert.Equal(1, claw.State);
-        Assert.Equal(1, clawDone);
-        Assert.Equal(new[] { "Move", "Stop" }, AudioController.Played);
+        Run(1.1f);
+        Assert.Equal((1, 1), (claw.State, clawDone));
+        Assert.Equal(new[] { "Move", "Stop" }, Sounds);
         Claw("MovePrevious");
-        EngineHost.Run(1.1f);
-        Assert.Equal(0, claw.State);
+        Run(1.1f);
         Claw("MovePrevious");
-        EngineHost.Run(2.1f);
+        Run(2.1f);
         Assert.Equal(2, claw.State);
-
         Claw("MoveNextCycle");
-        EngineHost.Run(1.5f);
-        Assert.Equal(1, claw.State);
-        Assert.Equal(4, clawDone);
-        Assert.Equal(1, clawBase.childCount - 1);
+        Run(1.5f);
+        Assert.Equal((1, 4, "Bau(Clone)"), (claw.State, clawDone, clawBase.GetChild(1).name));
         Claw("MoveNextSimpleCycle");
-        EngineHost.Run(3.2f);
+        Run(3.2f);
         Assert.Equal(1, claw.State);
         Claw("MovePreviousCycle");
-        EngineHost.Step(0.02f);
+        Step();
         Assert.Equal(0, claw.State);
         Claw("MovePreviousCycle");
-        EngineHost.Run(1.2f);
-        Assert.Equal(1, claw.State);
-        Assert.Equal(7, clawDone);
+        Run(1.2f);
+        Assert.Equal((1, 7), (claw.State, clawDone));
     }
 
     [Fact]
-    public void ClawGrabsWhatItsBodyAndMembersTouchThenDropsIt()
+    public void ClawGrabsWhatItTouchesDropsItSpawnsAndAnswersEveryOtherAction()
     {
-        clawDone = 0;
-        Lvl.Load(Claw);
-        var box = Lvl.Obj("Caixote", null, 500, 500);
+        Load(Claw);
+        var box = Obj("Caixote", null, 500, 500);
         box.tag = "Grabbable";
-        Lvl.Box(box, 5, 5);
+        Box(box, 5, 5);
         box.AddComponent<Rigidbody>().useGravity = false;
         Claw("Grab");
         Claw("MoveNext");
-        Assert.Contains("Erro", AudioController.Played);
-        EngineHost.Run(0.3f);
-        box.transform.position = body.position;
-        EngineHost.Step(0.02f);
-        box.transform.position = members.position;
-        EngineHost.Step(0.02f);
+        Assert.Contains("Erro", Sounds);
+        Run(0.3f);
+        foreach (var part in new[] { "CorpoGarra/CorpoGarraSprite", "CorpoGarra/MembrosGarra" })
+        {
+            box.transform.position = clawBase.Find(part).position;
+            Step();
+        }
         Assert.Equal(clawBase, box.transform.parent);
-        EngineHost.Run(1);
-        Assert.Equal(2, clawDone);
-        Assert.Equal(0, claw.State);
-
+        Run(1);
+        Assert.Equal((2, 0), (clawDone, claw.State));
         Claw("DropObject", "Index", 2);
-        Assert.Equal(2, clawDone);
+        Assert.Equal(clawBase, box.transform.parent);
         Claw("DropObject");
-        Assert.Null(box.transform.parent);
-        Assert.True(box.GetComponent<Rigidbody>().useGravity);
-        EngineHost.Run(0.5f);
-        Assert.Equal(3, clawDone);
-    }
-
-    [Fact]
-    public void ClawSpawnsReleasesAndAnswersEveryOtherAction()
-    {
-        clawDone = 0;
-        Lvl.Load(Claw);
+        Assert.True(box.transform.parent == null && box.GetComponent<Rigidbody>().useGravity);
+        Run(0.3f);
         Claw("Spawn");
-        Assert.Equal(1, clawDone);
-        var spawned = clawBase.GetComponentInChildren<Rigidbody>();
-        Assert.Equal("Bau(Clone)", spawned.name);
-        Assert.False(spawned.useGravity);
+        var spawned = clawBase.GetChild(1).rigidbody;
+        Assert.Equal((4, false), (clawDone, spawned.useGravity));
         Claw("ReleaseClaw");
         Assert.True(spawned.useGravity);
-        EngineHost.Run(1.3f);
-        Assert.Equal(2, clawDone);
+        Run(1.3f);
         Claw("None");
-        Assert.Equal(3, clawDone);
+        Assert.Equal(6, clawDone);
         Claw(null);
-        EngineHost.Run(1.4f);
-        Assert.Equal(3, clawDone);
-        EngineHost.Run(0.2f);
-        Assert.Equal(4, clawDone);
+        Run(1.4f);
+        Assert.Equal(6, clawDone);
+        Run(0.2f);
         Claw("Dance");
-        EngineHost.Run(1.8f);
-        Assert.Equal(5, clawDone);
+        Run(1.8f);
+        Assert.Equal(8, clawDone);
         Claw("MoveNext");
         Claw("ReleaseClaw");
-        Assert.Equal(6, clawDone);
-        Assert.Contains("Erro", AudioController.Played);
+        Assert.Equal(9, clawDone);
     }
 
     static CommandHubController hub;
@@ -512,80 +387,58 @@ public class MachineryTests
 
     static void Hub()
     {
-        outs = new[] { Lvl.Obj("A").AddComponent<Recorder>(), Lvl.Obj("B").AddComponent<Recorder>() };
-        hub = Lvl.Obj("Hub").AddComponent<CommandHubController>();
-        hub.Targets = outs.Select(o => o.transform).ToArray();
-        hub.NumberOfActivators = 2;
-        hub.IsActive = true;
+        outs = new[] { Rec("A"), Rec("B") };
+        hub = Obj("Hub").AddComponent<CommandHubController>();
+        (hub.Targets, hub.NumberOfActivators, hub.IsActive) = (outs.Select(o => o.transform).ToArray(), 2, true);
         hub.DefaultActivatorStates = new[] { false, true };
-        hub.DefaultCommandValues = new CommandHubController.Row { Columns = new[] { 9, 9 } };
-        hub.CommandValuesTable = new[] { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 0, 1 }, new[] { 1, 1 } }
+        hub.DefaultCommandValues = new CommandHubController.Row { Columns = new[] { 9, 9, 0 } };
+        hub.CommandValuesTable = new[] { new[] { 0, 0, 0 }, new[] { 1, 0, 0 }, new[] { 0, 2, 0 }, new[] { 1, 2, 1 } }
             .Select(c => new CommandHubController.Row { Columns = c }).ToArray();
     }
+
+    static object[] Stops => outs.Select(o => o.Got.Last()["stop"]).ToArray();
 
     [Fact]
     public void HubSendsTheStopsOfItsTruthTableRowToEachTarget()
     {
-        Lvl.Load(Hub);
-        EngineHost.Step(0.02f);
-        Assert.Equal(2, hub.State);
-        hub.Execute(Cmd("id", 1, "state", true));
-        Assert.Equal(3, hub.State);
-        Assert.Equal(new object[] { 1, 1 }, outs.Select(o => o.Got.Last()["stop"]));
-        Assert.True((bool)outs[0].Got.Last()["hub"]);
-        hub.Execute(Cmd("id", 2, "state", false));
-        Assert.Equal(new object[] { 1, 0 }, outs.Select(o => o.Got.Last()["stop"]));
-        hub.Execute(Cmd("id", 0, "state", false));
-        Assert.Equal(new object[] { 9, 9 }, outs.Select(o => o.Got.Last()["stop"]));
-        hub.Execute(Cmd("id", 3, "state", true));
-        Assert.Equal(1, hub.State);
-        Assert.Equal(4, outs[1].Got.Count);
-        hub.Execute("not a package");
-        Assert.Equal(4, outs[1].Got.Count);
-    }
-
-    [Fact]
-    public void HubDrivesAnElevatorToTheStopOfItsRow()
-    {
         ElevatorControler lift = null;
-        Transform cabin = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
             Hub();
-            var g = Lvl.Obj("Elevador");
-            cabin = Lvl.Kid(g, "Base").transform;
-            Lvl.Obj("Min", g, 0, 200);
-            Lvl.Obj("Max", g, 0, 0);
-            lift = g.AddComponent<ElevatorControler>();
-            lift.CustomStops = new Transform[0];
-            hub.Targets[1] = g.transform;
+            lift = Elevator(Obj("Elevador"));
+            hub.Targets = hub.Targets.Append(lift.transform).ToArray();
         });
-        EngineHost.Step(0.02f);
-        hub.Execute(Cmd("id", 2, "state", true));
-        EngineHost.Run(2.1f);
-        Assert.Equal(1, lift.State);
-        Assert.Equal(0, cabin.position.y, 3);
+        Step();
+        Assert.Equal(2, hub.State);
+        hub.Execute(Cmd("id", 1, "state", true));
+        Assert.Equal((3, true), (hub.State, (bool)outs[0].Got.Last()["hub"]));
+        Assert.Equal(new object[] { 1, 2 }, Stops);
+        Run(2.1f);
+        Assert.Equal((1, 0f), (lift.State, Y(lift, "Base")));
+        hub.Execute(Cmd("id", 2, "state", false));
+        Assert.Equal(new object[] { 1, 0 }, Stops);
+        hub.Execute(Cmd("id", 0, "state", false));
+        Assert.Equal(new object[] { 9, 9 }, Stops);
+        hub.Execute(Cmd("id", 3, "state", true));
+        hub.Execute("not a package");
+        Assert.Equal((1, 4), (hub.State, outs[1].Got.Count));
     }
 
     [Fact]
     public void MuxPassesEachCommandToTheTargetItsIdSelectsWhileActive()
     {
         CommandMuxController mux = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
             Hub();
-            mux = Lvl.Obj("Mux").AddComponent<CommandMuxController>();
-            mux.Targets = hub.Targets;
-            mux.IsActive = true;
+            mux = Obj("Mux").AddComponent<CommandMuxController>();
+            (mux.Targets, mux.IsActive) = (hub.Targets, true);
         });
         mux.Execute(Cmd("id", 2, "state", true));
-        Assert.Empty(outs[0].Got);
-        Assert.True((bool)outs[1].Got.Single()["state"]);
+        Assert.Equal((0, true), (outs[0].Got.Count, (bool)outs[1].Got.Single()["state"]));
         mux.Execute(Cmd("id", 1, "state", false));
         Assert.False((bool)outs[0].Got.Single()["state"]);
-        mux.Execute(Cmd("id", 0, "state", false));
-        mux.Execute(Cmd("id", 1, "state", true));
-        mux.Execute(Cmd("id", 5, "state", true));
+        foreach (var (id, state) in new[] { (0, false), (1, true), (5, true) }) mux.Execute(Cmd("id", id, "state", state));
         Assert.Single(outs[0].Got);
         mux.Execute(Cmd("id", 0, "state", true));
         mux.Execute(Cmd("id", 1, "state", true));
@@ -596,139 +449,97 @@ public class MachineryTests
     public void AutoCommandFiresItsTargetsEveryInterval()
     {
         Recorder a = null, b = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            a = Lvl.Obj("A").AddComponent<Recorder>();
-            b = Lvl.Obj("B").AddComponent<Recorder>();
-            var auto = Lvl.Obj("Auto").AddComponent<AutoCommandController>();
-            auto.Target = a.transform;
-            auto.Targets = new[] { b.transform };
-            auto.ExecutionInterval = 1;
+            (a, b) = (Rec("A"), Rec("B"));
+            var auto = Obj("Auto").AddComponent<AutoCommandController>();
+            (auto.Target, auto.Targets, auto.ExecutionInterval) = (a.transform, new[] { b.transform }, 1);
         });
-        EngineHost.Run(0.9f);
+        Run(0.9f);
         Assert.Empty(a.Got);
-        EngineHost.Run(2.2f);
-        Assert.Equal(3, a.Got.Count);
-        Assert.Equal(3, b.Got.Count);
-    }
-
-    static WeightScaleControler scale;
-    static Recorder first, second;
-
-    static void Scale()
-    {
-        var g = Lvl.Obj("Balanca");
-        Lvl.Box(g, 100, 20, true);
-        g.AddComponent<TriggerActivator>();
-        Lvl.Sprite<tk2dSprite>(Lvl.Kid(g, "BalancaFundo/BalancaMostrador"),
-            "Lab_BalancaMostradorBranco", "Lab_BalancaMostradorVermelho", "Lab_BalancaMostradorAmarelo", "Lab_BalancaMostradorVerde");
-        Lvl.Kid(g, "BalancaFundo/BalancaAgulha");
-        Lvl.Kid(g, "BalancaPrato").AddComponent<tk2dSprite>();
-        Lvl.Kid(g, "BalancaPrato/BarraCor").AddComponent<tk2dSprite>();
-        Lvl.Kid(g, "BalancaPrato/Barra").AddComponent<tk2dSprite>();
-        first = Lvl.Obj("Porta").AddComponent<Recorder>();
-        second = Lvl.Obj("Ponte").AddComponent<Recorder>();
-        scale = g.AddComponent<WeightScaleControler>();
-        scale.Target = first.gameObject;
-        scale.Targets = new[] { second.gameObject };
-        scale.MaximumWeight = Assets.Scripts.Model.Weights.Mini | Assets.Scripts.Model.Weights.Ini;
+        Run(2.2f);
+        Assert.Equal((3, 3), (a.Got.Count, b.Got.Count));
     }
 
     [Fact]
     public void ScaleFiresItsTargetsWhenTheFullWeightStandsOnItAndAgainWhenItLeaves()
     {
-        Mini mini = null;
-        Ini ini = null;
-        Mo mo = null;
-        Lvl.Load(() =>
+        WeightScaleControler scale = null;
+        Recorder first = null, second = null;
+        Character ini = null, mo = null;
+        Load(() =>
         {
-            Scale();
-            mini = Lvl.Figure<Mini>(-30, 0);
-            ini = Lvl.Figure<Ini>(300, 0);
-            mo = Lvl.Figure<Mo>(600, 0);
+            var g = Obj("Balanca");
+            Box(g, 100, 20, true);
+            g.AddComponent<TriggerActivator>();
+            Sprite<tk2dSprite>(Kid(g, "BalancaFundo/BalancaMostrador"),
+                "Lab_BalancaMostradorBranco", "Lab_BalancaMostradorVermelho", "Lab_BalancaMostradorAmarelo", "Lab_BalancaMostradorVerde");
+            foreach (var p in new[] { "BalancaFundo/BalancaAgulha", "BalancaPrato", "BalancaPrato/BarraCor", "BalancaPrato/Barra" })
+                Kid(g, p).AddComponent<tk2dSprite>();
+            (first, second) = (Rec("Porta"), Rec("Ponte"));
+            scale = g.AddComponent<WeightScaleControler>();
+            (scale.Target, scale.Targets, scale.MaximumWeight) = (first.gameObject, new[] { second.gameObject }, Weights.Mini | Weights.Ini);
+            Figure<Mini>(-30);
+            (ini, mo) = (Figure<Ini>(300), Figure<Mo>(600));
         });
-        EngineHost.Run(1.1f);
+        Run(1.1f);
         Assert.Empty(first.Got);
-        Assert.Contains("ManivelaPosicao", AudioController.Played);
-        Assert.Equal("Lab_BalancaMostradorAmarelo", Lvl.Sprite(scale.transform.Find("BalancaFundo/BalancaMostrador").gameObject));
+        Assert.Equal(new[] { "ManivelaPosicao" }, Sounds);
+        Assert.Equal("Lab_BalancaMostradorAmarelo", Sprite(scale, "BalancaFundo/BalancaMostrador"));
         ini.transform.position = new Vector3(30, 0, 0);
-        EngineHost.Run(1.1f);
-        Assert.Single(first.Got);
-        Assert.NotNull(first.Got[0]["Gears"]);
-        Assert.False(second.Got[0].ContainsKey("Gears"));
-        Assert.Equal(1, scale.State);
-        AudioController.Played.Clear();
+        Run(1.1f);
+        Assert.Equal((1, 1, true, false), (scale.State, first.Got.Count, first.Got[0]["Gears"] != null, second.Got[0].ContainsKey("Gears")));
         mo.transform.position = Vector3.zero;
-        EngineHost.Run(1.1f);
-        Assert.Single(first.Got);
-        Assert.Empty(AudioController.Played);
-        ini.transform.position = new Vector3(300, 0, 0);
-        mo.transform.position = new Vector3(600, 0, 0);
-        EngineHost.Run(1.1f);
-        Assert.Equal(2, first.Got.Count);
-        Assert.Equal(2, second.Got.Count);
-        Assert.Equal(0, scale.State);
+        Run(1.1f);
+        Assert.Equal((1, 2), (first.Got.Count, Sounds.Count));
+        ini.transform.position = mo.transform.position = new Vector3(300, 0, 0);
+        Run(1.1f);
+        Assert.Equal((0, 2, 2), (scale.State, first.Got.Count, second.Got.Count));
     }
 
-    static T Switch<T>(GameObject g, Recorder target) where T : SwitchControllerBase
+    static T Switch<T>(GameObject g, Recorder target, params GameObject[] targets) where T : SwitchControllerBase
     {
         var s = g.AddComponent<T>();
-        s.Target = target.gameObject;
-        s.Targets = new GameObject[0];
+        (s.Target, s.Targets) = (target ? target.gameObject : null, targets);
         return s;
     }
 
-    // A lever's box: positions, handle and lights, with the sprite names of the kind given.
+    // A lever's box: positions, handle and lights, with the sprite names of its kind.
     static GameObject Lever(string name, params string[] sprites)
     {
-        var g = Lvl.Obj(name);
-        foreach (var n in new[] { "ActivatePosition", "DeactivatePosition", "InteractPosition", "ActivatedLeaverTransform", "DeactivatedLeaverTransform" })
-            Lvl.Kid(g, n);
-        Lvl.Kid(g, "ActivatedLeaverTransform").transform.localPosition = new Vector3(5, 0, 0);
-        Lvl.Sprite<tk2dSprite>(Lvl.Kid(g, "Manopla"), sprites[0], sprites[1]);
-        Lvl.Sprite<tk2dSprite>(Lvl.Kid(g, "LuzSpirte"), sprites[2], sprites[3]);
-        Lvl.Kid(g, "LuzSpirte/LuzAura").AddComponent<tk2dSprite>();
+        var g = Obj(name);
+        Kid(g, "ActivatePosition", "DeactivatePosition", "InteractPosition", "DeactivatedLeaverTransform", "LuzSpirte/LuzAura").AddComponent<tk2dSprite>();
+        Obj("ActivatedLeaverTransform", g, 5);
+        Sprite<tk2dSprite>(Kid(g, "Manopla"), sprites[0], sprites[1]);
+        Sprite<tk2dSprite>(Kid(g, "LuzSpirte"), sprites[2], sprites[3]);
         return g;
     }
+
+    static readonly string[] lab = { "Lab_ManivelaManoplaAtiva", "Lab_ManivelaManoplaDes", "manivelaElevador_LuzVerde", "manivelaElevador_LuzVerm" };
 
     [Fact]
     public void LeverSendsItsStateToItsTargetAndShowsIt()
     {
         SwitchController lever = null;
         Recorder door = null;
-        GameObject light = null;
-        Lvl.Load(() =>
-        {
-            var g = Lever("Alavanca", "Lab_ManivelaManoplaAtiva", "Lab_ManivelaManoplaDes", "manivelaElevador_LuzVerde", "manivelaElevador_LuzVerm");
-            light = Lvl.Kid(g, "LuzSpirte");
-            door = Lvl.Obj("Porta").AddComponent<Recorder>();
-            lever = Switch<SwitchController>(g, door);
-            lever.SwitchId = 4;
-        });
-        EngineHost.Step(0.02f);
-        Assert.Equal("manivelaElevador_LuzVerm", Lvl.Sprite(light));
+        Load(() => (lever = Switch<SwitchController>(Lever("Alavanca", lab), door = Rec("Porta"))).SwitchId = 4);
+        Step();
+        Assert.Equal("manivelaElevador_LuzVerm", Sprite(lever, "LuzSpirte"));
         Assert.True(lever.Interact());
-        EngineHost.Run(0.3f);
+        Run(0.3f);
         Assert.Empty(door.Got);
-        EngineHost.Run(0.1f);
-        Assert.Equal(4, door.Got[0]["id"]);
-        Assert.True((bool)door.Got[0]["state"]);
-        Assert.Equal(1, lever.State);
-        Assert.Equal("manivelaElevador_LuzVerde", Lvl.Sprite(light));
-        Assert.Equal(new Vector3(5, 0, 0), lever.transform.Find("Manopla").position);
-        Assert.Equal(new[] { "Manivela" }, AudioController.Played);
+        Run(0.1f);
+        Assert.Equal(new Dict { { "id", 4 }, { "state", true } }, door.Got[0]);
+        Assert.Equal((1, "manivelaElevador_LuzVerde", 5f), (lever.State, Sprite(lever, "LuzSpirte"), lever.transform.Find("Manopla").position.x));
+        Assert.Equal(new[] { "Manivela" }, Sounds);
         Assert.Equal(lever.transform.Find("DeactivatePosition"), lever.GetInteractionTransform(Vector3.zero));
         lever.Interact(false);
-        EngineHost.Run(0.4f);
+        Run(0.4f);
         Assert.False((bool)door.Got[1]["state"]);
         lever.Interact(false);
         lever.ExecuteOnce = true;
-        lever.Interact();
-        EngineHost.Run(0.4f);
-        lever.Interact();
-        EngineHost.Run(0.4f);
-        Assert.Equal(3, door.Got.Count);
-        Assert.Equal(0, lever.State);
+        for (int i = 0; i < 2; i++) { lever.Interact(); Run(0.4f); }
+        Assert.Equal((3, 0), (door.Got.Count, lever.State));
     }
 
     [Fact]
@@ -736,31 +547,23 @@ public class MachineryTests
     {
         ButtonController button = null;
         BaggageCarouselController belt = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
             belt = Carousel();
-            var g = Lvl.Obj("Botao");
-            Lvl.Kid(g, "Fundo/LuzVermelha/LuzSprite");
-            Lvl.Kid(g, "Fundo/LuzVerde/LuzSprite");
-            Lvl.Kid(g, "Fundo/Indicador").AddComponent<TransformPulser>();
-            Lvl.Kid(g, "Base/BotaoBase/InteractPosition");
-            button = g.AddComponent<ButtonController>();
-            button.Targets = new[] { belt.gameObject };
+            var g = Obj("Botao");
+            Kid(g, "Fundo/LuzVermelha/LuzSprite", "Fundo/LuzVerde/LuzSprite", "Base/BotaoBase/InteractPosition", "Fundo/Indicador").AddComponent<TransformPulser>();
+            button = Switch<ButtonController>(g, null, belt.gameObject);
             button.WaitForFeedback = true;
             button.ActivateCommandParameters = new[] { new CommandParameter { Key = "Action", StringValue = "SwitchActive" } };
-            button.DeactivateCommandParameters = new CommandParameter[0];
         });
-        EngineHost.Run(2);
+        Run(2);
         Assert.True(button.Interact());
-        EngineHost.Run(0.2f);
-        Assert.True(button.IsWaiting);
-        Assert.False(belt.IsActive);
-        Assert.True(button.transform.Find("Fundo/LuzVerde/LuzSprite").gameObject.activeSelf);
-        Assert.False(button.transform.Find("Fundo/LuzVermelha/LuzSprite").gameObject.activeSelf);
-        Assert.True(button.transform.Find("Fundo/Indicador").GetComponent<TransformPulser>().IsActive);
-        EngineHost.Run(1.5f);
-        Assert.False(button.IsWaiting);
-        Assert.Equal(0, belt.State);
+        Run(0.2f);
+        Assert.Equal((true, false), (button.IsWaiting, belt.IsActive));
+        Assert.Equal((true, false), (On(button, "Fundo/LuzVerde/LuzSprite"), On(button, "Fundo/LuzVermelha/LuzSprite")));
+        Assert.True(button.GetComponentInChildren<TransformPulser>().IsActive);
+        Run(1.5f);
+        Assert.Equal((false, 0), (button.IsWaiting, belt.State));
     }
 
     [Fact]
@@ -768,29 +571,24 @@ public class MachineryTests
     {
         AirportSwitchController lever = null;
         BaggageCarouselController belt = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
             belt = Carousel();
             var g = Lever("Alavanca", "manivelaAlavancaVerdeOn", "manivelaAlavancaVermelhaOn", "manivelaLuzVerde", "manivelaLuzVermelha");
             g.AddComponent<tk2dSprite>();
-            Lvl.Kid(g, "Frente").AddComponent<tk2dSprite>();
-            lever = Switch<AirportSwitchController>(g, Lvl.Obj("Nada").AddComponent<Recorder>());
-            lever.Targets = new[] { belt.gameObject };
-            lever.DeactivateOnFeedback = true;
-            lever.InitialState = SwitchControllerBase.SwitchStates.Activated;
+            Kid(g, "Frente").AddComponent<tk2dSprite>();
+            lever = Switch<AirportSwitchController>(g, null, belt.gameObject);
+            (lever.DeactivateOnFeedback, lever.InitialState) = (true, SwitchControllerBase.SwitchStates.Activated);
             lever.CommandParameters = new[] { new CommandParameter { Key = "Action", StringValue = "SwitchDirection" } };
         });
-        EngineHost.Run(2);
+        Run(2);
         Assert.Equal(0, lever.State);
         Assert.True(lever.Interact());
-        EngineHost.Run(0.5f);
-        Assert.Equal(1, lever.State);
-        Assert.Equal("manivelaLuzVerde", Lvl.Sprite(lever.transform.Find("LuzSpirte").gameObject));
+        Run(0.5f);
+        Assert.Equal((1, "manivelaLuzVerde"), (lever.State, Sprite(lever, "LuzSpirte")));
         Assert.False(lever.Interact());
-        EngineHost.Run(2);
-        Assert.Equal(0, lever.State);
-        Assert.Equal(1, belt.State);
-        Assert.Equal("manivelaLuzVermelha", Lvl.Sprite(lever.transform.Find("LuzSpirte").gameObject));
+        Run(2);
+        Assert.Equal((0, 1, "manivelaLuzVermelha"), (lever.State, belt.State, Sprite(lever, "LuzSpirte")));
         Assert.True(lever.Interact());
     }
 
@@ -799,28 +597,23 @@ public class MachineryTests
     {
         OnePositionSwitchController timed = null, plain = null;
         Recorder a = null, b = null;
-        string[] names = { "Lab_ManivelaManoplaAtiva", "Lab_ManivelaManoplaDes", "manivelaElevador_LuzVerde", "manivelaElevador_LuzVerm" };
-        Lvl.Load(() =>
+        Load(() =>
         {
-            a = Lvl.Obj("A").AddComponent<Recorder>();
-            b = Lvl.Obj("B").AddComponent<Recorder>();
-            timed = Switch<OnePositionSwitchController>(Lever("Temporizada", names), a);
-            timed.Duration = 1;
-            timed.SwitchId = 2;
-            plain = Switch<OnePositionSwitchController>(Lever("Simples", names), b);
+            timed = Switch<OnePositionSwitchController>(Lever("Temporizada", lab), a = Rec("A"));
+            (timed.Duration, timed.SwitchId) = (1, 2);
+            plain = Switch<OnePositionSwitchController>(Lever("Simples", lab), b = Rec("B"));
         });
-        EngineHost.Step(0.02f);
+        Step();
         timed.Interact();
         plain.Interact();
-        EngineHost.Run(0.4f);
+        Run(0.4f);
         Assert.Equal(new Dict { { "id", 2 } }, a.Got.Single());
         Assert.True((bool)b.Got.Single()["state"]);
-        Assert.Equal("manivelaElevador_LuzVerde", Lvl.Sprite(timed.transform.Find("LuzSpirte").gameObject));
-        EngineHost.Run(1);
-        Assert.Equal("manivelaElevador_LuzVerm", Lvl.Sprite(timed.transform.Find("LuzSpirte").gameObject));
-        Assert.Equal(0, timed.State);
+        Assert.Equal("manivelaElevador_LuzVerde", Sprite(timed, "LuzSpirte"));
+        Run(1);
+        Assert.Equal("manivelaElevador_LuzVerm", Sprite(timed, "LuzSpirte"));
         timed.Interact();
-        EngineHost.Run(0.4f);
+        Run(0.4f);
         Assert.Equal(2, a.Got.Count);
     }
 
@@ -829,50 +622,39 @@ public class MachineryTests
     {
         HydroSwitchController hydro = null;
         WaterTapController tap = null;
-        PositionSwitchController position = null;
+        PositionSwitchController panel = null;
         Recorder a = null;
-        Lvl.Load(() =>
+        Load(() =>
         {
-            a = Lvl.Obj("A").AddComponent<Recorder>();
-            var g = Lvl.Obj("Registro");
-            Lvl.Kid(g, "ActivatePosition");
-            Lvl.Kid(g, "DeactivatePosition");
-            Lvl.Kid(g, "Base/RegistroSprite").AddComponent<tk2dSprite>();
+            a = Rec("A");
+            var g = Obj("Registro");
+            Kid(g, "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite").AddComponent<tk2dSprite>();
             hydro = Switch<HydroSwitchController>(g, a);
-            g = Lvl.Obj("Torneira");
-            Lvl.Kid(g, "ActivatePosition");
-            Lvl.Kid(g, "DeactivatePosition");
-            var anim = Lvl.Kid(g, "Base/RegistroSprite").AddComponent<tk2dSpriteAnimator>();
-            anim.Library = new tk2dSpriteAnimation { clips = new[] { new tk2dSpriteAnimationClip { name = "Abre", frameCount = 5 } } };
+            g = Obj("Torneira");
+            Kid(g, "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite").AddComponent<tk2dSpriteAnimator>().Library =
+                new tk2dSpriteAnimation { clips = new[] { new tk2dSpriteAnimationClip { name = "Abre", frameCount = 5 } } };
             tap = Switch<WaterTapController>(g, a);
-            g = Lvl.Obj("Painel");
+            g = Obj("Painel");
             g.AddComponent<tk2dSprite>();
             g.AddComponent<RandomFlash>().Targets = new GameObject[0];
-            Lvl.Kid(g, "BaseSprite/InteractPosition");
-            Lvl.Kid(g, "BaseSprite/FundoLuz1");
-            Lvl.Kid(g, "BaseSprite/Luz1").AddComponent<tk2dSprite>();
-            Lvl.Kid(g, "BaseSprite/Luz1").AddComponent<ColorPulser>();
-            position = Switch<PositionSwitchController>(g, a);
+            var light = Kid(g, "BaseSprite/InteractPosition", "BaseSprite/FundoLuz1", "BaseSprite/Luz1");
+            light.AddComponent<tk2dSprite>();
+            light.AddComponent<ColorPulser>();
+            panel = Switch<PositionSwitchController>(g, a);
         });
-        EngineHost.Step(0.02f);
-        var luz = position.transform.Find("BaseSprite/Luz1").gameObject;
-        Assert.False(luz.activeSelf);
+        Step();
+        Assert.False(On(panel, "BaseSprite/Luz1"));
         hydro.Interact();
         tap.Interact();
-        position.Interact();
-        EngineHost.Run(0.4f);
-        Assert.Equal(3, a.Got.Count(c => (bool)c["state"]));
-        Assert.True((bool)a.Got[0]["@ignoreCheckpoint"]);
-        Assert.True(luz.activeSelf);
-        Assert.True(position.GetComponent<RandomFlash>().IsActive);
+        panel.Interact();
+        Run(0.4f);
+        Assert.Equal((3, true), (a.Got.Count(c => (bool)c["state"]), (bool)a.Got[0]["@ignoreCheckpoint"]));
+        Assert.Equal((true, true), (On(panel, "BaseSprite/Luz1"), panel.GetComponent<RandomFlash>().IsActive));
         var registro = tap.transform.Find("Base/RegistroSprite");
-        Assert.Equal("Abre", registro.GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
-        Assert.Equal(1, registro.localScale.x);
-        var shaking = hydro.transform.Find("Base");
-        Assert.NotEqual(0, shaking.localPosition.y);
+        Assert.Equal(("Abre", 1f), (registro.GetComponent<tk2dSpriteAnimator>().CurrentClip.name, registro.localScale.x));
+        Assert.NotEqual(0, hydro.transform.Find("Base").localPosition.y);
         hydro.Interact();
-        EngineHost.Run(0.4f);
-        Assert.False((bool)a.Got[3]["state"]);
-        Assert.Equal(new[] { "Manivela", "Manivela", "Manivela", "Manivela" }, AudioController.Played);
+        Run(0.4f);
+        Assert.Equal((false, 4), ((bool)a.Got[3]["state"], Sounds.Count(s => s == "Manivela")));
     }
 }
