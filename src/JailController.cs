@@ -98,7 +98,7 @@ public class JailController : TrackableBehaviour, ICommand
 				sprite.SetSprite(jailOpenedSpriteId);
 				if (Target == null)
 				{
-					return;
+					break;
 				}
 
 				Vector3 newPosition = Target.transform.position;

@@ -103,6 +103,7 @@ public class WeightScaleControler: TrackableBehaviour
 	
 	protected override void Awake()
 	{
+		base.Awake();
 		triggerActivator = GetComponent<TriggerActivator>();
 	}
 

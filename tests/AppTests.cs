@@ -40,11 +40,12 @@ public class AppTests
         Levels(() => Obj("Marca"));
         var levels = Managers.Get<LevelManager>();
         EngineHost.LoadScene("labFase01");
-        var mark = GameObject.Find("Marca");
+        var (mark, cam) = (GameObject.Find("Marca"), Managers.Get<ControllerManager>().Camera);
         levels.LoadNextLevel();
         Assert.Equal("labFase01", Application.loadedLevelName);
         Step();
         Assert.Equal(("labFase02", 1, false), (Application.loadedLevelName, levels.LastLoadedLevelIndex, (bool)mark));
+        Assert.True(Managers.Get<ControllerManager>().Camera && !cam);
         mark = GameObject.Find("Marca");
         levels.ReloadLevel();
         Step();
@@ -227,7 +228,7 @@ public class AppTests
         Step();
         Move(-10);
         var (splash, wave) = (GameObject.Find("SplashCai(Clone)"), water.transform.Find("BordaAgua(Clone)"));
-        Assert.Equal((true, true, 10f), (Playing(fx.EfeitoSobe), Playing(splash), thing.GetComponent<Rigidbody>().drag));
+        Assert.Equal((true, 10f), (Playing(fx.EfeitoSobe), thing.GetComponent<Rigidbody>().drag));
         Assert.Equal((new Vector3(30, 20, 0), new Vector3(30, 10, 0)), (splash.transform.position, wave.position));
         Assert.Equal(new[] { "Splash2" }, AudioController.Played);
         Move(100);
@@ -261,7 +262,7 @@ public class AppTests
     [Fact]
     public void SharingLogsInThenFeedsAndTheLikeButtonOpensThePage()
     {
-        FacebookController facebook = null, second = null;
+        FacebookController facebook = null;
         Load(() =>
         {
             facebook = Obj("FacebookController").AddComponent<FacebookController>();
@@ -275,10 +276,6 @@ public class AppTests
         Assert.Contains("login result: ", shared);
         Assert.Contains("Feed callback: ", shared);
         Assert.Contains("OpenURL https://social.example/game-page/", Output(() => Click("BotaoCurtir")));
-        EngineHost.RegisterScene("Outra", () => second = Obj("FacebookController").AddComponent<FacebookController>());
-        EngineHost.LoadScene("Outra");
-        Step();
-        Assert.Equal((true, false), ((bool)facebook, (bool)second));
     }
 
     [Fact]

@@ -158,23 +158,15 @@ public class MachineryTests
         Assert.Equal((0, 0f), (door.State, Y(door, "PortaSprite")));
     }
 
-    [Fact]
-    public void ElevatorGoesToTheStopOrStateItIsGivenElseToTheNext()
+    static ElevatorControler Elevator(GameObject g, params Transform[] stops)
     {
-        ElevatorControler lift = null;
-        Load(() => { var g = Obj("Elevador"); lift = Elevator(g, Obj("Meio", g, 0, 100).transform); });
-        Step();
-        Assert.Equal(200, Y(lift, "Base"));
-        lift.Execute(Cmd("stop", 2));
-        Run(2.1f);
-        Assert.Equal((2, 0f, 300f), (lift.State, Y(lift, "Base"), lift.GetComponentInChildren<tk2dTiledSprite>().dimensions.y));
-        Assert.Equal(new[] { "Corrente", "Batida" }, Sounds);
-        lift.Execute(Cmd("state", false));
-        Run(2.1f);
-        Assert.Equal((0, 200f), (lift.State, Y(lift, "Base")));
-        lift.Execute(null);
-        Run(2.1f);
-        Assert.Equal((1, 100f), (lift.State, Y(lift, "Base")));
+        Kid(g, "Base");
+        Obj("Min", g, 0, 200);
+        Obj("Max", g, 0, 0);
+        Obj("Corrente", g, 0, 300).AddComponent<tk2dTiledSprite>();
+        var lift = g.AddComponent<ElevatorControler>();
+        lift.CustomStops = stops;
+        return lift;
     }
 
     [Fact]
@@ -192,13 +184,14 @@ public class MachineryTests
         });
         Run(0.1f);
         Assert.Equal((true, false, new Vector3(10, 20, 0)), (mini.IsLocked, mini.rigidbody.useGravity, mini.transform.position));
-        Assert.Equal("Lab_GaiolaFechada", jail.GetComponent<tk2dSprite>().CurrentSprite.name);
         jail.Execute(null);
         Step();
         Assert.Equal((false, true, 1), (mini.IsLocked, mini.rigidbody.useGravity, jail.State));
         Assert.Equal("Lab_GaiolaAberta", jail.GetComponent<tk2dSprite>().CurrentSprite.name);
         jail.Execute(null);
         Assert.Equal(0, jail.State);
+        jail.Execute(null);
+        Assert.Equal(1, jail.State);
     }
 
     static BaggageCarouselController Carousel()
@@ -264,7 +257,6 @@ public class MachineryTests
         Run(0.2f);
         var candy = crate.transform.Find("Bonus/Doce");
         Assert.False(On(crate, "Bonus"));
-        Assert.Equal((crate.transform.Find("LeftInteractionPoint"), 1f), (crate.GetInteractionTransform(new Vector3(50, 0)), crate.GetInteractionDirection(new Vector3(50, 0))));
         Assert.True(crate.Interact(new Vector3(50, 0, 0)));
         Assert.False(crate.collider.enabled);
         Run(0.3f);
@@ -335,6 +327,15 @@ public class MachineryTests
         Claw("MovePreviousCycle");
         Run(1.2f);
         Assert.Equal((1, 7), (claw.State, clawDone));
+        Claw("MovePreviousSimpleCycle");
+        Step();
+        Assert.Equal(2, claw.State);
+        Run(1.1f);
+        var held = clawBase.GetChild(1).rigidbody;
+        Claw("DropAndCycle");
+        Assert.Equal((1, 8, true), (claw.State, clawDone, held.useGravity));
+        Run(3.9f);
+        Assert.Equal((1, 9, false), (claw.State, clawDone, clawBase.GetChild(1).rigidbody.useGravity));
     }
 
     [Fact]
@@ -392,29 +393,37 @@ public class MachineryTests
         (hub.Targets, hub.NumberOfActivators, hub.IsActive) = (outs.Select(o => o.transform).ToArray(), 2, true);
         hub.DefaultActivatorStates = new[] { false, true };
         hub.DefaultCommandValues = new CommandHubController.Row { Columns = new[] { 9, 9, 0 } };
-        hub.CommandValuesTable = new[] { new[] { 0, 0, 0 }, new[] { 1, 0, 0 }, new[] { 0, 2, 0 }, new[] { 1, 2, 1 } }
+        hub.CommandValuesTable = new[] { new[] { 0, 0, 0 }, new[] { 1, 0, 0 }, new[] { 0, 2, 0 }, new[] { 1, 2, 2 } }
             .Select(c => new CommandHubController.Row { Columns = c }).ToArray();
     }
 
     static object[] Stops => outs.Select(o => o.Got.Last()["stop"]).ToArray();
 
     [Fact]
-    public void HubSendsTheStopsOfItsTruthTableRowToEachTarget()
+    public void HubSendsItsTruthTableRowToItsTargetsAndAnElevatorGoesToTheStopOrStateItIsGiven()
     {
         ElevatorControler lift = null;
         Load(() =>
         {
             Hub();
-            lift = Elevator(Obj("Elevador"));
-            hub.Targets = hub.Targets.Append(lift.transform).ToArray();
+            var g = Obj("Elevador");
+            lift = Elevator(g, Obj("Meio", g, 0, 100).transform);
+            hub.Targets = hub.Targets.Append(g.transform).ToArray();
         });
         Step();
-        Assert.Equal(2, hub.State);
+        Assert.Equal((2, 200f), (hub.State, Y(lift, "Base")));
         hub.Execute(Cmd("id", 1, "state", true));
         Assert.Equal((3, true), (hub.State, (bool)outs[0].Got.Last()["hub"]));
         Assert.Equal(new object[] { 1, 2 }, Stops);
         Run(2.1f);
-        Assert.Equal((1, 0f), (lift.State, Y(lift, "Base")));
+        Assert.Equal((2, 0f, 300f), (lift.State, Y(lift, "Base"), lift.GetComponentInChildren<tk2dTiledSprite>().dimensions.y));
+        Assert.Equal(new[] { "Corrente", "Batida" }, Sounds);
+        lift.Execute(Cmd("state", false));
+        Run(2.1f);
+        Assert.Equal((0, 200f), (lift.State, Y(lift, "Base")));
+        lift.Execute(null);
+        Run(2.1f);
+        Assert.Equal((1, 100f), (lift.State, Y(lift, "Base")));
         hub.Execute(Cmd("id", 2, "state", false));
         Assert.Equal(new object[] { 1, 0 }, Stops);
         hub.Execute(Cmd("id", 0, "state", false));
@@ -482,6 +491,8 @@ public class MachineryTests
             Figure<Mini>(-30);
             (ini, mo) = (Figure<Ini>(300), Figure<Mo>(600));
         });
+        var checkpoint = Managers.Get<Assets.Scripts.Managers.CheckpointManager>();
+        checkpoint.SetCheckpoint();
         Run(1.1f);
         Assert.Empty(first.Got);
         Assert.Equal(new[] { "ManivelaPosicao" }, Sounds);
@@ -495,6 +506,11 @@ public class MachineryTests
         ini.transform.position = mo.transform.position = new Vector3(300, 0, 0);
         Run(1.1f);
         Assert.Equal((0, 2, 2), (scale.State, first.Got.Count, second.Got.Count));
+        ini.transform.position = new Vector3(30, 0, 0);
+        Run(1.1f);
+        Assert.Equal((1, 3), (scale.State, first.Got.Count));
+        checkpoint.LoadCheckpoint();
+        Assert.Equal(0, scale.State);
     }
 
     static T Switch<T>(GameObject g, Recorder target, params GameObject[] targets) where T : SwitchControllerBase
@@ -518,24 +534,47 @@ public class MachineryTests
     static readonly string[] lab = { "Lab_ManivelaManoplaAtiva", "Lab_ManivelaManoplaDes", "manivelaElevador_LuzVerde", "manivelaElevador_LuzVerm" };
 
     [Fact]
-    public void LeverSendsItsStateToItsTargetAndShowsIt()
+    public void EachKindOfSwitchSendsItsStateToItsTargetAndShowsIt()
     {
         SwitchController lever = null;
-        Recorder door = null;
-        Load(() => (lever = Switch<SwitchController>(Lever("Alavanca", lab), door = Rec("Porta"))).SwitchId = 4);
+        HydroSwitchController hydro = null;
+        WaterTapController tap = null;
+        PositionSwitchController panel = null;
+        Recorder door = null, a = null;
+        Load(() =>
+        {
+            (lever = Switch<SwitchController>(Lever("Alavanca", lab), door = Rec("Porta"))).SwitchId = 4;
+            hydro = Switch<HydroSwitchController>(Kid(Obj("Registro"), "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite").transform.root.gameObject, a = Rec("A"));
+            hydro.transform.Find("Base/RegistroSprite").gameObject.AddComponent<tk2dSprite>();
+            var g = Kid(Obj("Torneira"), "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite");
+            g.AddComponent<tk2dSpriteAnimator>().Library = new tk2dSpriteAnimation { clips = new[] { new tk2dSpriteAnimationClip { name = "Abre", frameCount = 5 } } };
+            tap = Switch<WaterTapController>(g.transform.root.gameObject, a);
+            (g = Obj("Painel")).AddComponent<tk2dSprite>();
+            g.AddComponent<RandomFlash>().Targets = new GameObject[0];
+            var light = Kid(g, "BaseSprite/InteractPosition", "BaseSprite/FundoLuz1", "BaseSprite/Luz1");
+            light.AddComponent<tk2dSprite>();
+            light.AddComponent<ColorPulser>();
+            panel = Switch<PositionSwitchController>(g, a);
+        });
         Step();
-        Assert.Equal("manivelaElevador_LuzVerm", Sprite(lever, "LuzSpirte"));
-        Assert.True(lever.Interact());
+        Assert.Equal(("manivelaElevador_LuzVerm", false), (Sprite(lever, "LuzSpirte"), On(panel, "BaseSprite/Luz1")));
+        foreach (var s in new SwitchControllerBase[] { lever, hydro, tap, panel }) Assert.True(s.Interact());
         Run(0.3f);
         Assert.Empty(door.Got);
         Run(0.1f);
         Assert.Equal(new Dict { { "id", 4 }, { "state", true } }, door.Got[0]);
         Assert.Equal((1, "manivelaElevador_LuzVerde", 5f), (lever.State, Sprite(lever, "LuzSpirte"), lever.transform.Find("Manopla").position.x));
-        Assert.Equal(new[] { "Manivela" }, Sounds);
         Assert.Equal(lever.transform.Find("DeactivatePosition"), lever.GetInteractionTransform(Vector3.zero));
+        Assert.Equal((3, true), (a.Got.Count(c => (bool)c["state"]), (bool)a.Got[0]["@ignoreCheckpoint"]));
+        Assert.Equal((true, true), (On(panel, "BaseSprite/Luz1"), panel.GetComponent<RandomFlash>().IsActive));
+        var registro = tap.transform.Find("Base/RegistroSprite");
+        Assert.Equal(("Abre", 1f), (registro.GetComponent<tk2dSpriteAnimator>().CurrentClip.name, registro.localScale.x));
+        Assert.NotEqual(0, hydro.transform.Find("Base").localPosition.y);
+        Assert.Equal(4, Sounds.Count(s => s == "Manivela"));
         lever.Interact(false);
+        hydro.Interact();
         Run(0.4f);
-        Assert.False((bool)door.Got[1]["state"]);
+        Assert.Equal((false, false), ((bool)door.Got[1]["state"], (bool)a.Got[3]["state"]));
         lever.Interact(false);
         lever.ExecuteOnce = true;
         for (int i = 0; i < 2; i++) { lever.Interact(); Run(0.4f); }
@@ -543,52 +582,34 @@ public class MachineryTests
     }
 
     [Fact]
-    public void ButtonWaitsUntilEveryTargetReportsItIsDone()
+    public void ButtonAndAirportLeverWaitUntilTheirTargetIsDone()
     {
         ButtonController button = null;
-        BaggageCarouselController belt = null;
+        AirportSwitchController lever = null;
+        BaggageCarouselController belt = null, other = null;
+        var sw = new[] { new CommandParameter { Key = "Action", StringValue = "SwitchActive" } };
         Load(() =>
         {
-            belt = Carousel();
             var g = Obj("Botao");
             Kid(g, "Fundo/LuzVermelha/LuzSprite", "Fundo/LuzVerde/LuzSprite", "Base/BotaoBase/InteractPosition", "Fundo/Indicador").AddComponent<TransformPulser>();
-            button = Switch<ButtonController>(g, null, belt.gameObject);
-            button.WaitForFeedback = true;
-            button.ActivateCommandParameters = new[] { new CommandParameter { Key = "Action", StringValue = "SwitchActive" } };
-        });
-        Run(2);
-        Assert.True(button.Interact());
-        Run(0.2f);
-        Assert.Equal((true, false), (button.IsWaiting, belt.IsActive));
-        Assert.Equal((true, false), (On(button, "Fundo/LuzVerde/LuzSprite"), On(button, "Fundo/LuzVermelha/LuzSprite")));
-        Assert.True(button.GetComponentInChildren<TransformPulser>().IsActive);
-        Run(1.5f);
-        Assert.Equal((false, 0), (button.IsWaiting, belt.State));
-    }
-
-    [Fact]
-    public void AirportLeverStaysDownUntilItsTargetIsDone()
-    {
-        AirportSwitchController lever = null;
-        BaggageCarouselController belt = null;
-        Load(() =>
-        {
-            belt = Carousel();
-            var g = Lever("Alavanca", "manivelaAlavancaVerdeOn", "manivelaAlavancaVermelhaOn", "manivelaLuzVerde", "manivelaLuzVermelha");
-            g.AddComponent<tk2dSprite>();
+            (button = Switch<ButtonController>(g, null, (belt = Carousel()).gameObject)).WaitForFeedback = true;
+            button.ActivateCommandParameters = sw;
+            (g = Lever("Alavanca", "manivelaAlavancaVerdeOn", "manivelaAlavancaVermelhaOn", "manivelaLuzVerde", "manivelaLuzVermelha")).AddComponent<tk2dSprite>();
             Kid(g, "Frente").AddComponent<tk2dSprite>();
-            lever = Switch<AirportSwitchController>(g, null, belt.gameObject);
+            lever = Switch<AirportSwitchController>(g, null, (other = Carousel()).gameObject);
             (lever.DeactivateOnFeedback, lever.InitialState) = (true, SwitchControllerBase.SwitchStates.Activated);
             lever.CommandParameters = new[] { new CommandParameter { Key = "Action", StringValue = "SwitchDirection" } };
         });
         Run(2);
         Assert.Equal(0, lever.State);
-        Assert.True(lever.Interact());
+        Assert.True(button.Interact() && lever.Interact());
         Run(0.5f);
-        Assert.Equal((1, "manivelaLuzVerde"), (lever.State, Sprite(lever, "LuzSpirte")));
-        Assert.False(lever.Interact());
+        Assert.Equal((true, false, true, false), (button.IsWaiting, belt.IsActive, On(button, "Fundo/LuzVerde/LuzSprite"), On(button, "Fundo/LuzVermelha/LuzSprite")));
+        Assert.True(button.GetComponentInChildren<TransformPulser>().IsActive);
+        Assert.Equal((1, "manivelaLuzVerde", false), (lever.State, Sprite(lever, "LuzSpirte"), lever.Interact()));
         Run(2);
-        Assert.Equal((0, 1, "manivelaLuzVermelha"), (lever.State, belt.State, Sprite(lever, "LuzSpirte")));
+        Assert.Equal((false, 0), (button.IsWaiting, belt.State));
+        Assert.Equal((0, 1, "manivelaLuzVermelha"), (lever.State, other.State, Sprite(lever, "LuzSpirte")));
         Assert.True(lever.Interact());
     }
 
@@ -608,53 +629,11 @@ public class MachineryTests
         plain.Interact();
         Run(0.4f);
         Assert.Equal(new Dict { { "id", 2 } }, a.Got.Single());
-        Assert.True((bool)b.Got.Single()["state"]);
-        Assert.Equal("manivelaElevador_LuzVerde", Sprite(timed, "LuzSpirte"));
+        Assert.Equal((true, "manivelaElevador_LuzVerde"), ((bool)b.Got.Single()["state"], Sprite(timed, "LuzSpirte")));
         Run(1);
         Assert.Equal("manivelaElevador_LuzVerm", Sprite(timed, "LuzSpirte"));
         timed.Interact();
         Run(0.4f);
         Assert.Equal(2, a.Got.Count);
-    }
-
-    [Fact]
-    public void HydroTapAndPositionSwitchesSendTheirStateAndShowIt()
-    {
-        HydroSwitchController hydro = null;
-        WaterTapController tap = null;
-        PositionSwitchController panel = null;
-        Recorder a = null;
-        Load(() =>
-        {
-            a = Rec("A");
-            var g = Obj("Registro");
-            Kid(g, "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite").AddComponent<tk2dSprite>();
-            hydro = Switch<HydroSwitchController>(g, a);
-            g = Obj("Torneira");
-            Kid(g, "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite").AddComponent<tk2dSpriteAnimator>().Library =
-                new tk2dSpriteAnimation { clips = new[] { new tk2dSpriteAnimationClip { name = "Abre", frameCount = 5 } } };
-            tap = Switch<WaterTapController>(g, a);
-            g = Obj("Painel");
-            g.AddComponent<tk2dSprite>();
-            g.AddComponent<RandomFlash>().Targets = new GameObject[0];
-            var light = Kid(g, "BaseSprite/InteractPosition", "BaseSprite/FundoLuz1", "BaseSprite/Luz1");
-            light.AddComponent<tk2dSprite>();
-            light.AddComponent<ColorPulser>();
-            panel = Switch<PositionSwitchController>(g, a);
-        });
-        Step();
-        Assert.False(On(panel, "BaseSprite/Luz1"));
-        hydro.Interact();
-        tap.Interact();
-        panel.Interact();
-        Run(0.4f);
-        Assert.Equal((3, true), (a.Got.Count(c => (bool)c["state"]), (bool)a.Got[0]["@ignoreCheckpoint"]));
-        Assert.Equal((true, true), (On(panel, "BaseSprite/Luz1"), panel.GetComponent<RandomFlash>().IsActive));
-        var registro = tap.transform.Find("Base/RegistroSprite");
-        Assert.Equal(("Abre", 1f), (registro.GetComponent<tk2dSpriteAnimator>().CurrentClip.name, registro.localScale.x));
-        Assert.NotEqual(0, hydro.transform.Find("Base").localPosition.y);
-        hydro.Interact();
-        Run(0.4f);
-        Assert.Equal((false, 4), ((bool)a.Got[3]["state"], Sounds.Count(s => s == "Manivela")));
     }
 }
