@@ -64,11 +64,7 @@ public class CharacterTests
     // Builds the level: Managers, Controllers (SkillManager, CharactersController with the eight figures), ground from -500 to 500.
     private void Load(Weights initial = Weights.Mini, Weights active = Weights.Mini | Weights.Ini | Weights.Mo, Action<Transform> level = null, float groundRight = 500)
     {
-        EngineHost.Reset();
-        // The game's registries are static: start each level with fresh managers and tween clock.
-        foreach (var (t, f) in new[] { (typeof(Managers), "managers"), (typeof(Managers), "isInitialized"), (typeof(Fentenix.TweenNano), "_first"), (typeof(Fentenix.TweenNano), "_last"), (typeof(Fentenix.TweenNano), "_isInitialized") })
-            t.GetField(f, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, f.Contains("nit") ? false : null);
-        Physics.gravity = new Vector3(0, -1000, 0);
+        Fresh.Start(-1000);
         EngineHost.RegisterScene("level", () =>
         {
             new GameObject("Managers").AddComponent<Managers>();

@@ -15,12 +15,8 @@ internal static class Lvl
 {
     public static void Load(Action build, string scene = "Level")
     {
-        EngineHost.Reset();
+        Fresh.Start();
         AudioController.Played.Clear();
-        Physics.gravity = new Vector3(0, -9.81f, 0);
-        // The game's registries are static: each level starts with fresh managers and tween clock.
-        foreach (var (t, f) in new[] { (typeof(Managers), "managers"), (typeof(Managers), "isInitialized"), (typeof(TweenNano), "_first"), (typeof(TweenNano), "_last"), (typeof(TweenNano), "_isInitialized") })
-            t.GetField(f, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, f.Contains("nit") ? false : null);
         Managers.RegisterManagers();
         Scene(scene, build);
         EngineHost.LoadScene(scene);

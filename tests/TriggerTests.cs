@@ -101,10 +101,7 @@ public class TriggerTests
 
     private static ControllerManager Load(Action<Transform> level, params SkillManager.SkillConfig[] skills)
     {
-        EngineHost.Reset();
-        // The game's registries are static: start each level with fresh managers and tween clock.
-        foreach (var (t, f) in new[] { (typeof(Managers), "managers"), (typeof(Managers), "isInitialized"), (typeof(Fentenix.TweenNano), "_first"), (typeof(Fentenix.TweenNano), "_last"), (typeof(Fentenix.TweenNano), "_isInitialized") })
-            t.GetField(f, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, f.Contains("nit") ? false : null);
+        Fresh.Start();
         GA.API.Design.Events.Clear();
         builds = 0;
         EngineHost.RegisterScene("triggers", () => Build(level, skills.Length > 0 ? skills : null));
