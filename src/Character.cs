@@ -990,7 +990,7 @@ public abstract class Character : MonoBehaviour {
 	{
 		RaycastHit hit;
 		// Rigidbody.SweepTest returns true when the swept collider would hit something within
-		// sweepDistance. The hit details are discarded.
+		// sweepDistance, so the way is free when it returns false. The hit details are discarded.
 		return !transform.rigidbody.SweepTest (direction, out hit, sweepDistance);
 	}
 
