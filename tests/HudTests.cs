@@ -136,8 +136,7 @@ public class HudTests
 
     private ControllerManager Start()
     {
-        EngineHost.Reset();
-        Managers.Get<ControllerManager>().ClearCache();
+        Fresh.Start();
         Resources.Register("HUD/Trofeu", () => { var g = new GameObject("Trofeu"); g.AddComponent<tk2dSprite>(); g.AddComponent<TrophyController>(); return g; });
         Resources.Register("PrefabsAnime/World_1/Festa", () => new GameObject("Festa"));
         EngineHost.RegisterScene("fase", Build);

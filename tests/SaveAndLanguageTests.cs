@@ -8,7 +8,7 @@ public class SaveAndLanguageTests
 {
     private static SaveManager Restart(string prefsFile)
     {
-        EngineHost.Reset();
+        Fresh.Start();
         PlayerPrefs.FilePath = prefsFile;
         var save = new SaveManager();
         save.Init();

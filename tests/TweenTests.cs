@@ -12,13 +12,10 @@ public class TweenTests
     // tween left from an earlier test.
     private static Transform Scene(string name = "t")
     {
-        EngineHost.Reset();
+        Fresh.Start();
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "tweentests.prefs");
         new GameObject("Managers").AddComponent<Managers>();
         Managers.Get<TweenerManager>();
-        var last = TweenNano.delayedCall(1e9, null);
-        while (last._prev != null) last._prev.kill();
-        last.kill();
         return new GameObject(name).transform;
     }
 
