@@ -31,8 +31,11 @@ public class CommandMuxController : MonoBehaviour, ICommand
             int id = (int)config.GetIfContains("id", -1);
             bool state = (bool)config.GetIfContains("state", true);
             // Id 0 switches the mux on or off; another id picks the target the command goes on to.
-            if (id == 0) IsActive = state;
-            else if (IsActive && id > 0 && id <= commands.Count) commands[id - 1].Execute(param);
+            if(id == 0) {
+                IsActive = state;
+            } else if(IsActive && id > 0 && id <= commands.Count) {
+                commands[id - 1].Execute(param);
+            }
         }
     }
 }

@@ -18,7 +18,7 @@ public class GroupedCharacter : Character
 
 	public override Weights Weight
 	{
-		get { return GroupInfo.Aggregate ((Weights) 0, (w, u) => w | u.Weight); }
+		get { return GroupInfo.Aggregate (Weights.None, (w, u) => w | u.Weight); }
 	}
 
 	public override Skill[] Skills

@@ -1,5 +1,6 @@
 /*
- * A group that has just formed plays Agrupa (with the suffix naming climber and pillar); then it stands.
+ * A group that has just formed plays Agrupa (with the suffix naming climber and pillar); then it
+ * stands.
  */
 using UnityEngine;
 

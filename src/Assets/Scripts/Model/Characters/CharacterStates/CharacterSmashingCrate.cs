@@ -1,15 +1,17 @@
 /*
- * A figure at a crate's interaction point faces it, plays Quebra and smashes it (the crate takes the figure's position); it gives up when out of reach.
+ * A figure at a crate's interaction point faces it, plays Quebra and smashes it (the crate takes
+ * the figure's position); it gives up when out of reach.
  */
 using UnityEngine;
+using Assets.Scripts.Core;
 
 namespace Assets.Scripts.Model.Characters.CharacterStates
 {
 	public class CharacterSmashingCrate : CharacterAnimationState
 	{
-		private Assets.Scripts.Core.IInteract crate;
+		private IInteract crate;
 
-		public CharacterSmashingCrate (Character c, Assets.Scripts.Core.IInteract crate) : base (c, "Quebra") {
+		public CharacterSmashingCrate (Character c, IInteract crate) : base (c, "Quebra") {
 			this.crate = crate;
 		}
 

@@ -1,5 +1,6 @@
 /*
- * Ini plays DaMao and pulls Mini up beside it, on its far side from where Mini stood; then CharacterDoneGrouping.
+ * Ini plays DaMao and pulls Mini up beside it, on its far side from where Mini stood; then
+ * CharacterDoneGrouping.
  */
 using UnityEngine;
 
