@@ -108,7 +108,7 @@ public class BridgeControler : TrackableBehaviour, ICommand
         if (!IsOneSided)
             tiledSprites.Add(rightBoardTiledSprite);
         To(tiledSprites, duration, new { dimensions = new Vector2(distanceToTravel, 30), ease = ease, onComplete = new Action<object>(p => {
-            State = (int)currentState;
+            State = (int)stop;
             
             if (!instant)
             {

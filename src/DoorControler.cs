@@ -115,7 +115,7 @@ public class DoorControler : TrackableBehaviour, ICommand
            },
            p =>
            {
-               this.State = (int)currentState;
+               this.State = (int)stop;
                foreach(ParticleSystem movementParticle in movementParticles)
                {
                    movementParticle.Stop();

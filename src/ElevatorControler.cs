@@ -154,7 +154,7 @@ public class ElevatorControler : TrackableBehaviour, ICommand
             }
         }, p =>
         {
-            this.State = this.CurrentStopIndex;
+            this.State = stopIndex;
             foreach(tk2dSpriteAnimator roldana in roldanaAnimators)
             {
                 roldana.Stop();

@@ -138,7 +138,7 @@ public class SlidingDoorControler : TrackableBehaviour, ICommand
 				onComplete = new Action<object>(
 					(object param) => {
 						//Executed when tweening is complete
-						State = (int)currentState;
+						State = (int)stop;
 						//Stop the moving sound
 						Stop(movingAO);
 						//Play the stop sound

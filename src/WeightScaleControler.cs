@@ -245,6 +245,7 @@ public class WeightScaleControler: TrackableBehaviour
 				{
 					isTweening = false;
 					State = willActivate ? 1 : 0;
+					isActive = willActivate;
 
 					if (instant || !executeCommand) return;
 
@@ -257,7 +258,6 @@ public class WeightScaleControler: TrackableBehaviour
 							item.Execute(package);
 						}
 					}
-					isActive = willActivate;
 				})
 			});
 

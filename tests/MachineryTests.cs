@@ -109,31 +109,34 @@ public class MachineryTests
     static float Y(Component c, string path) => MathF.Round(c.transform.Find(path).position.y);
     static List<string> Sounds => AudioController.Played;
 
+    static DoorControler door;
+    static SlidingDoorControler slide;
+    static BridgeControler bridge;
+
+    static void Doors()
+    {
+        var g = Obj("Porta");
+        Obj("Opened", g, 0, 100);
+        Kid(g, "Closed", "PortaSprite", "PoeiraPorta").AddComponent<ParticleSystem>();
+        door = g.AddComponent<DoorControler>();
+        Kid(g = Obj("PortaDeslizante"), "PortaMove/PortaMoveSobe", "Colisao", "LuzAtivo", "LuzDesativo");
+        slide = g.AddComponent<SlidingDoorControler>();
+        (slide.ActiveLightDoor, slide.DeactiveLightDoor) = (Obj("LuzA").transform, Obj("LuzD").transform);
+        g = Obj("Ponte");
+        foreach (var (side, x) in new[] { ("RampaEsquerda", 0), ("RampaDireita", 100) })
+        {
+            var edge = Kid(Obj(side, g, x), "PonteTiled", "PontePonta/PonteSprite", "PontePonta");
+            edge.transform.parent.Find("PonteTiled").gameObject.AddComponent<tk2dTiledSprite>();
+            Box(edge, 1, 1);
+            Obj("ContactPoint", edge, 5);
+        }
+        bridge = g.AddComponent<BridgeControler>();
+    }
+
     [Fact]
     public void DoorsAndBridgeOpenOnCommandAndCloseOnTheNext()
     {
-        DoorControler door = null;
-        SlidingDoorControler slide = null;
-        BridgeControler bridge = null;
-        Load(() =>
-        {
-            var g = Obj("Porta");
-            Obj("Opened", g, 0, 100);
-            Kid(g, "Closed", "PortaSprite", "PoeiraPorta").AddComponent<ParticleSystem>();
-            door = g.AddComponent<DoorControler>();
-            Kid(g = Obj("PortaDeslizante"), "PortaMove/PortaMoveSobe", "Colisao", "LuzAtivo", "LuzDesativo");
-            slide = g.AddComponent<SlidingDoorControler>();
-            (slide.ActiveLightDoor, slide.DeactiveLightDoor) = (Obj("LuzA").transform, Obj("LuzD").transform);
-            g = Obj("Ponte");
-            foreach (var (side, x) in new[] { ("RampaEsquerda", 0), ("RampaDireita", 100) })
-            {
-                var edge = Kid(Obj(side, g, x), "PonteTiled", "PontePonta/PonteSprite", "PontePonta");
-                edge.transform.parent.Find("PonteTiled").gameObject.AddComponent<tk2dTiledSprite>();
-                Box(edge, 1, 1);
-                Obj("ContactPoint", edge, 5);
-            }
-            bridge = g.AddComponent<BridgeControler>();
-        });
+        Load(Doors);
         var board = bridge.transform.Find("RampaDireita/PontePonta");
         Step();
         Assert.Equal((45f, new Vector3(45, 19, 500)), (board.localPosition.x, ((BoxCollider)board.collider).size));
@@ -466,6 +469,20 @@ public class MachineryTests
         Assert.Equal((3, 3), (a.Got.Count, b.Got.Count));
     }
 
+    static WeightScaleControler Scale(Weights most, GameObject target, params GameObject[] targets)
+    {
+        var g = Obj("Balanca");
+        Box(g, 100, 20, true);
+        g.AddComponent<TriggerActivator>();
+        Sprite<tk2dSprite>(Kid(g, "BalancaFundo/BalancaMostrador"),
+            "Lab_BalancaMostradorBranco", "Lab_BalancaMostradorVermelho", "Lab_BalancaMostradorAmarelo", "Lab_BalancaMostradorVerde");
+        foreach (var p in new[] { "BalancaFundo/BalancaAgulha", "BalancaPrato", "BalancaPrato/BarraCor", "BalancaPrato/Barra" })
+            Kid(g, p).AddComponent<tk2dSprite>();
+        var scale = g.AddComponent<WeightScaleControler>();
+        (scale.Target, scale.Targets, scale.MaximumWeight) = (target, targets, most);
+        return scale;
+    }
+
     [Fact]
     public void ScaleFiresItsTargetsWhenTheFullWeightStandsOnItAndAgainWhenItLeaves()
     {
@@ -474,16 +491,8 @@ public class MachineryTests
         Character ini = null, mo = null;
         Load(() =>
         {
-            var g = Obj("Balanca");
-            Box(g, 100, 20, true);
-            g.AddComponent<TriggerActivator>();
-            Sprite<tk2dSprite>(Kid(g, "BalancaFundo/BalancaMostrador"),
-                "Lab_BalancaMostradorBranco", "Lab_BalancaMostradorVermelho", "Lab_BalancaMostradorAmarelo", "Lab_BalancaMostradorVerde");
-            foreach (var p in new[] { "BalancaFundo/BalancaAgulha", "BalancaPrato", "BalancaPrato/BarraCor", "BalancaPrato/Barra" })
-                Kid(g, p).AddComponent<tk2dSprite>();
             (first, second) = (Rec("Porta"), Rec("Ponte"));
-            scale = g.AddComponent<WeightScaleControler>();
-            (scale.Target, scale.Targets, scale.MaximumWeight) = (first.gameObject, new[] { second.gameObject }, Weights.Mini | Weights.Ini);
+            scale = Scale(Weights.Mini | Weights.Ini, first.gameObject, second.gameObject);
             Figure<Mini>(-30);
             (ini, mo) = (Figure<Ini>(300), Figure<Mo>(600));
         });
@@ -507,6 +516,37 @@ public class MachineryTests
         Assert.Equal((1, 3), (scale.State, first.Got.Count));
         checkpoint.LoadCheckpoint();
         Assert.Equal(0, scale.State);
+    }
+
+    [Fact]
+    public void ACheckpointLoadShowsClosedDoorsBridgeAndLiftAndAnEmptyScale()
+    {
+        WeightScaleControler scale = null;
+        ElevatorControler lift = null;
+        Character mini = null, mo = null;
+        Load(() =>
+        {
+            Doors();
+            scale = Scale(Weights.Mo, slide.gameObject);
+            lift = Elevator(Obj("Elevador"));
+            (mini, mo) = (Figure<Mini>(300), Figure<Mo>(0));
+        });
+        Step();
+        var checkpoint = Managers.Get<Assets.Scripts.Managers.CheckpointManager>();
+        checkpoint.SetCheckpoint();
+        door.Execute(null);
+        bridge.Execute(null);
+        lift.Execute(null);
+        Run(3.1f);
+        Assert.Equal((1, 1, 1, 1, 1), (door.State, slide.State, bridge.State, lift.State, scale.State));
+        checkpoint.LoadCheckpoint();
+        Assert.Equal((0, 0, 0, 0, 0, true), (door.State, slide.State, bridge.State, lift.State, scale.State, On(slide, "Colisao")));
+        (mini.transform.position, mo.transform.position) = (Vector3.zero, new Vector3(300, 0, 0));
+        Run(3.1f);
+        Assert.Equal((0, true), (slide.State, On(slide, "Colisao")));
+        (mini.transform.position, mo.transform.position) = (new Vector3(300, 0, 0), Vector3.zero);
+        Run(3.1f);
+        Assert.Equal((1, 1), (slide.State, scale.State));
     }
 
     static T Switch<T>(GameObject g, Recorder target, params GameObject[] targets) where T : SwitchControllerBase
