@@ -41,7 +41,6 @@ class BoxCaster: MonoBehaviour
 	private void cleanup()
 	{
 		checking = false;
-		boxCollider.enabled = false;
 		collisions.Clear();
 	}
 }

@@ -313,7 +313,7 @@ public class MachineryTests
         Assert.Equal(2, claw.State);
         Claw("MoveNextCycle");
         Run(1.5f);
-        Assert.Equal((1, 4, "Bau(Clone)"), (claw.State, clawDone, clawBase.GetChild(1).name));
+        Assert.Equal((1, 4, "Bau(Clone)"), (claw.State, clawDone, clawBase.Find("Bau(Clone)").name));
         Claw("MoveNextSimpleCycle");
         Run(3.2f);
         Assert.Equal(1, claw.State);
@@ -327,11 +327,11 @@ public class MachineryTests
         Step();
         Assert.Equal(2, claw.State);
         Run(1.1f);
-        var held = clawBase.GetChild(1).rigidbody;
+        var held = clawBase.Find("Bau(Clone)").rigidbody;
         Claw("DropAndCycle");
         Assert.Equal((1, 8, true), (claw.State, clawDone, held.useGravity));
         Run(3.9f);
-        Assert.Equal((1, 9, false), (claw.State, clawDone, clawBase.GetChild(1).rigidbody.useGravity));
+        Assert.Equal((1, 9, false), (claw.State, clawDone, clawBase.Find("Bau(Clone)").rigidbody.useGravity));
     }
 
     [Fact]
@@ -360,7 +360,7 @@ public class MachineryTests
         Assert.True(box.transform.parent == null && box.GetComponent<Rigidbody>().useGravity);
         Run(0.3f);
         Claw("Spawn");
-        var spawned = clawBase.GetChild(1).rigidbody;
+        var spawned = clawBase.Find("Bau(Clone)").rigidbody;
         Assert.Equal((4, false), (clawDone, spawned.useGravity));
         Claw("ReleaseClaw");
         Assert.True(spawned.useGravity);
@@ -540,11 +540,11 @@ public class MachineryTests
         Load(() =>
         {
             (lever = Switch<SwitchController>(Lever("Alavanca", lab), door = Rec("Porta"))).SwitchId = 4;
-            hydro = Switch<HydroSwitchController>(Kid(Obj("Registro"), "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite").transform.root.gameObject, a = Rec("A"));
+            hydro = Switch<HydroSwitchController>(Kid(Obj("Registro"), "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite").transform.parent.parent.gameObject, a = Rec("A"));
             hydro.transform.Find("Base/RegistroSprite").gameObject.AddComponent<tk2dSprite>();
             var g = Kid(Obj("Torneira"), "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite");
             g.AddComponent<tk2dSpriteAnimator>().Library = new tk2dSpriteAnimation { clips = new[] { new tk2dSpriteAnimationClip { name = "Abre", frameCount = 5 } } };
-            tap = Switch<WaterTapController>(g.transform.root.gameObject, a);
+            tap = Switch<WaterTapController>(g.transform.parent.parent.gameObject, a);
             (g = Obj("Painel")).AddComponent<tk2dSprite>();
             g.AddComponent<RandomFlash>().Targets = new GameObject[0];
             var light = Kid(g, "BaseSprite/InteractPosition", "BaseSprite/FundoLuz1", "BaseSprite/Luz1");

@@ -6,7 +6,6 @@ using UnityEngine;
 public static class AudioController
 {
 	public static List<string> Played = new List<string>();
-	public static float GlobalVolume { get; private set; } = 1f;
 
 	public static AudioObject Play(string audioID)
 	{
@@ -29,7 +28,6 @@ public static class AudioController
 
 	public static void SetGlobalVolume(float volume)
 	{
-		GlobalVolume = volume;
 	}
 }
 
@@ -38,18 +36,15 @@ public class AudioObject
 	public AudioObject(string audioID) { this.audioID = audioID; }
 
 	public string audioID { get; private set; }
-	public bool IsPlaying { get; private set; }
 
 	public void Play()
 	{
-		IsPlaying = true;
 		Console.WriteLine("Sound " + audioID);
 		AudioController.Played.Add(audioID);
 	}
 
 	public void Stop(float fadeOutLength)
 	{
-		IsPlaying = false;
 	}
 }
 

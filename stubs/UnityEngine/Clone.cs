@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -46,8 +46,8 @@ namespace UnityEngine
             root.name = src.name + "(Clone)";
             Transform rt = root.transform;
             rt.par = null;
-            rt.lp = position ?? src.transform.position;
-            rt.lr = rotation ?? src.transform.rotation;
+            rt.lp = src.transform.position;
+            rt.lr = src.transform.rotation;
             if (!EngineHost.loading && root.activeInHierarchy && !root.prefab)
                 foreach (var (_, to) in pairs)
                     foreach (var c in to.comps.ToList())

@@ -13,13 +13,12 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float timeScale { get; set; } = 1;
         public static float timeSinceLevelLoad { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
     }
 
     public enum KeyCode
     {
-        None = 0, Escape = 27, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        Escape = 27, Mouse0 = 323
     }
 
     public static class Input
@@ -122,12 +121,8 @@ namespace UnityEngine
         internal static void Forget() => data = null;
 
         public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static void SetInt(string key, int value) => Data[key] = value;
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => Data[key] = value ?? "";
-        public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) => Data.Remove(key);
-        public static void DeleteAll() => Data.Clear();
 
         public static void Save()
         {
@@ -149,12 +144,13 @@ namespace UnityEngine
         }
         internal static void Clear() { builders.Clear(); loaded.Clear(); }
 
-        // A prefab kept out of the scene; an unknown path gives a blank one named after the path's last part.
+        // A prefab kept out of the scene; an unknown path gives null.
         public static Object Load(string path)
         {
             if (loaded.TryGetValue(path, out var g) && g) return g;
+            if (!builders.TryGetValue(path, out var build)) return null;
             EngineHost.prefabBuild++;
-            try { g = builders.TryGetValue(path, out var build) ? build() : new GameObject(path.Split('/').Last()); }
+            try { g = build(); }
             finally { EngineHost.prefabBuild--; }
             return loaded[path] = g;
         }

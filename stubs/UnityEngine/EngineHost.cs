@@ -37,7 +37,6 @@ namespace UnityEngine
             Input.NextFrame();
             if (dt > 0)
             {
-                Time.fixedDeltaTime = dt;
                 Phase("FixedUpdate");
                 Physics.Step(dt);
             }
@@ -72,7 +71,7 @@ namespace UnityEngine
             loading = false; prefabBuild = 0; pendingLevel = -1; QuitRequested = false;
             Application.loadedLevel = 0; Application.loadedLevelName = "";
             Time.deltaTime = Time.time = Time.timeSinceLevelLoad = 0;
-            Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; Time.frameCount = 0;
+            Time.timeScale = 1; Time.frameCount = 0;
             Input.Clear(); Resources.Clear(); Physics.Reset(); PlayerPrefs.Forget();
         }
 

@@ -8,24 +8,13 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8
+        FreezePositionY = 4
     }
 
     public class Collider : Component
     {
-        bool on = true;
+        public bool enabled = true;
         public bool isTrigger;
-        // A trigger switched on meets at once what it overlaps.
-        public bool enabled
-        {
-            get => on;
-            set
-            {
-                bool was = on;
-                on = value;
-                if (value && !was && isTrigger && Live) Physics.Enabled(this);
-            }
-        }
         internal Rigidbody attachedRigidbody
         {
             get
@@ -54,7 +43,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool useGravity = true, isKinematic;
+        public bool useGravity = true;
         public Vector3 velocity, angularVelocity;
         public float drag;
         public RigidbodyConstraints constraints;
@@ -77,7 +66,7 @@ namespace UnityEngine
                     if (Physics.Slab(o, b.center, dir, out float t) && t <= distance && (!found || t < hitInfo.distance))
                     {
                         found = true;
-                        hitInfo = new RaycastHit { collider = c, distance = t, point = b.center + dir * t };
+                        hitInfo = new RaycastHit { collider = c, distance = t };
                     }
                 }
             }
@@ -87,17 +76,14 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point;
         public float distance;
         public Collider collider;
         public Transform transform => collider ? collider.transform : null;
-        public Rigidbody rigidbody => collider ? collider.attachedRigidbody : null;
     }
 
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody => collider.attachedRigidbody;
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
     }
@@ -105,9 +91,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "players", "Collisions", "HUD", "TOPHUD" };
-        public int value;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
     }
 
@@ -153,8 +136,6 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
             => Raycast(origin, direction, out _, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
             => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -168,7 +149,7 @@ namespace UnityEngine
                 if (Slab(c.bounds, origin, dir, out float t) && t <= maxDistance && (!found || t < hitInfo.distance))
                 {
                     found = true;
-                    hitInfo = new RaycastHit { collider = c, distance = t, point = origin + dir * t };
+                    hitInfo = new RaycastHit { collider = c, distance = t };
                 }
             }
             return found;
@@ -187,13 +168,10 @@ namespace UnityEngine
             var live = Live();
             foreach (var rb in EngineHost.objects.Where(g => g && g.activeInHierarchy).SelectMany(g => g.comps.OfType<Rigidbody>()).ToList())
             {
-                if (rb.isKinematic) continue;
                 if (rb.useGravity && (rb.constraints & RigidbodyConstraints.FreezePositionY) == 0) rb.velocity += gravity * dt;
                 if (rb.drag > 0) rb.velocity *= 1 / (1 + rb.drag * dt);
                 Vector3 move = rb.velocity * dt;
-                if ((rb.constraints & RigidbodyConstraints.FreezePositionX) != 0) move.x = 0;
                 if ((rb.constraints & RigidbodyConstraints.FreezePositionY) != 0) move.y = 0;
-                if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) move.z = 0;
                 if (move.y < 0)
                 {
                     foreach (var body in live.Where(c => c.attachedRigidbody == rb && !c.isTrigger))
@@ -217,19 +195,6 @@ namespace UnityEngine
             Contacts(Live());
         }
 
-        // OnTriggerEnter for each pair a trigger makes the moment it is enabled; the next step finds them staying.
-        internal static void Enabled(Collider trigger)
-        {
-            foreach (var c in Live())
-            {
-                Rigidbody ra = trigger.attachedRigidbody, rb = c.attachedRigidbody;
-                if (c == trigger || !ra && !rb || ra == rb || !Overlap(trigger.bounds, c.bounds, 0)) continue;
-                var pair = trigger.id < c.id ? (trigger, c) : (c, trigger);
-                contacts[pair] = true;
-                Notify(pair, true, "Enter");
-            }
-        }
-
         static bool Overlap2(Bounds b, Bounds o, Vector3 move)
         {
             b.center += new Vector3(move.x, 0, move.z);
@@ -248,7 +213,6 @@ namespace UnityEngine
                     Rigidbody ra = body[i], rb = body[j];
                     if (!ra && !rb || ra == rb) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
-                    if (!trigger && (!ra || ra.isKinematic) && (!rb || rb.isKinematic)) continue;
                     if (Overlap(box[i], box[j], trigger ? 0 : Touch)) now[a.id < b.id ? (a, b) : (b, a)] = trigger;
                 }
             var old = contacts;
