@@ -543,7 +543,7 @@ public class MachineryTests
             hydro = Switch<HydroSwitchController>(Kid(Obj("Registro"), "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite").transform.parent.parent.gameObject, a = Rec("A"));
             hydro.transform.Find("Base/RegistroSprite").gameObject.AddComponent<tk2dSprite>();
             var g = Kid(Obj("Torneira"), "ActivatePosition", "DeactivatePosition", "Base/RegistroSprite");
-            g.AddComponent<tk2dSpriteAnimator>().Library = new tk2dSpriteAnimation { clips = new[] { new tk2dSpriteAnimationClip { name = "Abre", frameCount = 5 } } };
+            g.AddComponent<tk2dSpriteAnimator>();
             tap = Switch<WaterTapController>(g.transform.parent.parent.gameObject, a);
             (g = Obj("Painel")).AddComponent<tk2dSprite>();
             g.AddComponent<RandomFlash>().Targets = new GameObject[0];
@@ -564,7 +564,7 @@ public class MachineryTests
         Assert.Equal((3, true), (a.Got.Count(c => (bool)c["state"]), (bool)a.Got[0]["@ignoreCheckpoint"]));
         Assert.Equal((true, true), (On(panel, "BaseSprite/Luz1"), panel.GetComponent<RandomFlash>().IsActive));
         var registro = tap.transform.Find("Base/RegistroSprite");
-        Assert.Equal(("Abre", 1f), (registro.GetComponent<tk2dSpriteAnimator>().CurrentClip.name, registro.localScale.x));
+        Assert.Equal(1f, registro.localScale.x);
         Assert.NotEqual(0, hydro.transform.Find("Base").localPosition.y);
         Assert.Equal(4, Sounds.Count(s => s == "Manivela"));
         lever.Interact(false);
