@@ -65,7 +65,7 @@ public class AppTests
         Levels(() =>
         {
             exit = Obj("Saida").AddComponent<NovaCena>();
-            (exit.proximaCena, exit.faseBonus, exit.cenaRetorno) = ("labFase02", LevelManager.LevelSelector, "labFase01");
+            (exit.proximaCena, exit.cenaRetorno) = ("labFase02", "labFase01");
             var back = Obj("Volta").AddComponent<SaiRetornaCena>();
             back.cenaRetorna = LevelManager.LevelSelector;
             Button(exit.gameObject, "proxima_Cena");
@@ -73,13 +73,13 @@ public class AppTests
             Button(back.gameObject, "voltaCena");
             Button(Obj("Demo").AddComponent<tk2dDemoReloadController>().gameObject, "Reload");
         });
-        foreach (var (button, then) in new[] { ("cena_Retorno", "labFase01"), ("proxima_Cena", "labFase02"), ("Reload", "labFase02"), ("bonus", ""),
-            ("proxima_Cena", LevelManager.LevelSelector), ("cena_Retorno", "labFase01"), ("voltaCena", LevelManager.LevelSelector) })
+        // Each button loads its scene anew, so the exit it was built with is gone.
+        foreach (var (button, then) in new[] { ("proxima_Cena", "labFase02"), ("cena_Retorno", "labFase01"), ("Reload", "labFase01"), ("voltaCena", LevelManager.LevelSelector) })
         {
-            if (button == "bonus") { exit.proximaBonus = true; continue; }
+            var old = exit;
             Click("Botao" + button);
             Step();
-            Assert.Equal(then, Application.loadedLevelName);
+            Assert.Equal((then, false), (Application.loadedLevelName, (bool)old));
         }
     }
 

@@ -1,99 +1,19 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Core;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Model;
-using Assets.Scripts.Model.Characters;
 using Assets.Scripts.Model.Characters.CharacterStates;
 using UnityEngine;
 using Xunit;
+using static Lvl;
 
 public class CharacterTests
 {
     private CharactersController cc;
 
-    // Figures: feet at y 0, body on Ignore Raycast, a click trigger and skill button triggers.
-    private static GameObject Obj(string name, Transform parent, Vector3 pos, int layer = 0)
-    {
-        var g = new GameObject(name) { layer = layer };
-        g.transform.parent = parent;
-        g.transform.localPosition = pos;
-        return g;
-    }
-
-    private static GameObject Box(string name, Transform parent, Vector3 pos, Vector3 size, int layer = 9, string tag = "Ground", bool trigger = false)
-    {
-        var g = Obj(name, parent, pos, layer);
-        g.tag = tag;
-        var b = g.AddComponent<BoxCollider>();
-        b.size = size;
-        b.isTrigger = trigger;
-        return g;
-    }
-
-    private T Figure<T>(string name, float x, float w, float h, bool active, params Func<GameObject, Component>[] buttons) where T : Character
-    {
-        var g = Obj(name, cc.transform, new Vector3(x, 0, 75), 2);
-        g.tag = "Player";
-        g.AddComponent<tk2dSprite>();
-        g.AddComponent<tk2dSpriteAnimator>();
-        var body = g.AddComponent<BoxCollider>();
-        body.center = new Vector3(0, h / 2, 0);
-        body.size = new Vector3(w, h, 30);
-        g.AddComponent<Rigidbody>();
-        Obj("Offset", g.transform, Vector3.zero);
-        Obj("BalloonPosition", g.transform, new Vector3(10, h, 0));
-        var p = Obj("Particulas", g.transform, Vector3.zero).transform;
-        Obj("Principal", p, Vector3.zero).AddComponent<ParticleSystem>();
-        Obj("Seta", p, Vector3.zero);
-        Box("Click", g.transform, body.center, body.size, 8, "Untagged", true);
-        var bs = Obj("Buttons", g.transform, Vector3.zero).transform;
-        foreach (var b in buttons)
-            b(Box("Button", bs, new Vector3(0, h + 30, -10), new Vector3(20, 20, 5), 0, "Untagged", true));
-        var c = g.AddComponent<T>();
-        c.StartActive = active;
-        return c;
-    }
-
-    private static UngroupInfo U(Weights w, float x) => new UngroupInfo { Weight = w, Offset = new Vector3(x, 0, 0) };
-
-    private void Group(string name, float w, float h, bool active, params UngroupInfo[] info) =>
-        Figure<GroupedCharacter>(name, 0, w, h, active, b => b.AddComponent<UngroupButton>(), b => b.AddComponent<GroupButton>()).GroupInfo = info;
-
-    // Builds the level: Managers, Controllers (SkillManager, CharactersController with the eight figures), ground from -500 to 500.
-    private void Load(Weights initial = Weights.Mini, Weights active = Weights.Mini | Weights.Ini | Weights.Mo, Action<Transform> level = null, float groundRight = 500)
-    {
-        Fresh.Start(-1000);
-        EngineHost.RegisterScene("level", () =>
-        {
-            new GameObject("Managers").AddComponent<Managers>();
-            var controllers = new GameObject("Controllers").transform;
-            var cam = Obj("CameraController", controllers, Vector3.zero);
-            cam.AddComponent<CameraController>();
-            Obj("MainCamera", cam.transform, new Vector3(0, 0, -100)).AddComponent<Camera>().gameObject.tag = "MainCamera";
-            Obj("HudCamera", cam.transform, new Vector3(0, 5000, -100)).AddComponent<Camera>();
-            Obj("SectionsController", controllers, Vector3.zero).AddComponent<SectionsController>();
-            Obj("Section", controllers.Find("SectionsController"), Vector3.zero).AddComponent<Section>().Size = new Vector2(2000, 1000);
-            Obj("SkillManager", controllers, Vector3.zero).AddComponent<SkillManager>().skills =
-                Enum.GetValues(typeof(Skill)).Cast<Skill>().Select(s => new SkillManager.SkillConfig { Skill = s, Enabled = true }).ToArray();
-            cc = Obj("CharactersController", controllers, Vector3.zero).AddComponent<CharactersController>();
-            cc.InitialSelectedCharacter = initial;
-            Box("Ground", null, new Vector3((groundRight - 500) / 2, -10, 95), new Vector3(groundRight + 500, 20, 50));
-            bool On(Weights w) => (active & w) != 0;
-            Figure<Mini>("Mini", -200, 40, 40, On(Weights.Mini), b => b.AddComponent<SwallowButton>(), b => b.AddComponent<GimmeAHandButton>());
-            Figure<Ini>("Ini", -100, 50, 60, On(Weights.Ini), b => b.AddComponent<GroupButton>(), b => b.AddComponent<SwallowButton>());
-            Group("MiniIni", 50, 100, false, U(Weights.Mini, -50), U(Weights.Ini, 0));
-            Figure<Mo>("Mo", 100, 80, 80, On(Weights.Mo), b => b.AddComponent<GroupButton>());
-            Group("MiniMo", 80, 120, false, U(Weights.Mini, -65), U(Weights.Mo, 0));
-            Group("IniMo", 80, 140, false, U(Weights.Ini, -70), U(Weights.Mo, 0));
-            Group("MiniIniMo", 80, 180, false, U(Weights.Mini, -65), U(Weights.Ini | Weights.Mo, 0), U(Weights.Mini | Weights.Ini, -70), U(Weights.Mo, 0));
-            Figure<FatMo>("FatMo", 100, 90, 85, On(Weights.FatMo), b => b.AddComponent<SpitButton>(), b => b.AddComponent<KickButton>());
-            level?.Invoke(controllers.parent);
-        });
-        EngineHost.LoadScene("level");
-        EngineHost.Run(0.2f);
-    }
+    private void Load(Weights initial = Weights.Mini, Weights active = Weights.Mini | Weights.Ini | Weights.Mo, Action<GameObject> level = null, float groundRight = 500) =>
+        cc = Level(level, initial, active, groundRight).Characters;
 
     private static void Click(Vector3 world) =>
         Managers.Get<ControllerManager>().Characters.HandleClick(new Vector3(world.x + Screen.width / 2f, world.y + Screen.height / 2f, 0));
@@ -107,14 +27,18 @@ public class CharacterTests
     private static void Run(float s) => EngineHost.Run(s);
 
     [Fact]
-    public void TheInitialFigureIsSelectedAndTheOthersShowItsSkillButtons()
+    public void TheInitialFigureIsSelectedAndEachSelectionShowsTheButtonsOfTheSkillsTheOthersAnswer()
     {
-        Load();
-        Assert.Equal(Weights.Mini, cc.SelectedCharacter.Weight);
-        Assert.True(Shown<GroupButton>(Get<Ini>()) && Shown<GroupButton>(Get<Mo>()));
-        Assert.True(Btn<GroupButton>(Get<Ini>()).IsEnabled);
-        Assert.False(Shown<SwallowButton>(Get<Ini>()) || Shown<SwallowButton>(Get<Mini>()));
+        Load(active: Weights.Mini | Weights.Ini | Weights.Mo | Weights.FatMo);
         Assert.False(Get(Weights.Mini | Weights.Ini).IsActive);
+        Assert.Equal(Weights.Mini, cc.SelectedCharacter.Weight);
+        foreach (var (who, shown) in new[] { (Weights.Mini, "Ini GroupButton, Mo GroupButton"), (Weights.Ini, "Mini GimmeAHandButton, Mo GroupButton, FatMo KickButton"),
+            (Weights.Mo, "Mini SwallowButton, Ini SwallowButton"), (Weights.FatMo, "FatMo SpitButton") })
+        {
+            cc.SelectedCharacter = Get(who);
+            Assert.Equal(shown, string.Join(", ", cc.Characters.SelectMany(c => c.transform.FindChild("Buttons").Cast<Transform>()
+                .Where(b => b.gameObject.activeInHierarchy).Select(b => c.name + " " + b.GetComponent<CharacterButtonBase>().GetType().Name))));
+        }
     }
 
     [Fact]
@@ -137,7 +61,7 @@ public class CharacterTests
     [Fact]
     public void AWalkStopsAtAWall()
     {
-        Load(level: t => Box("Wall", t, new Vector3(-260, 50, 75), new Vector3(20, 100, 50)));
+        Load(level: l => Ground(l, -260, 50, 20, 100));
         Click(new Vector3(-400, 10));
         Run(1);
         Assert.Equal(typeof(CharacterStandingStill), Get<Mini>().CurrentStateType);
@@ -145,9 +69,19 @@ public class CharacterTests
     }
 
     [Fact]
+    public void ACliffSendsAFigureWalkingIntoItBack()
+    {
+        Load(level: l => Box(Obj("Penhasco", l, -300, 50), 20, 100, true).gameObject.AddComponent<TriggerActivator>().gameObject.AddComponent<CliffController>());
+        Click(new Vector3(-400, 10));
+        Run(1);
+        Assert.Equal(typeof(CharacterStandingStill), Get<Mini>().CurrentStateType);
+        Assert.Equal(-240, Get<Mini>().X, 0);
+    }
+
+    [Fact]
     public void AFigureWalkingOffALedgeFallsAndLands()
     {
-        Load(groundRight: 0, level: t => Box("Low", t, new Vector3(200, -110, 95), new Vector3(400, 20, 50)));
+        Load(groundRight: 0, level: l => Ground(l, 200, -110, 400, 20));
         Run(0.5f);
         Click(new Vector3(100, 50));
         bool fell = false;
@@ -172,17 +106,16 @@ public class CharacterTests
         Assert.Equal(typeof(CharacterFalling), mini.CurrentStateType);
     }
 
-    private static SwitchController Lever(Transform t, float x)
+    // A lever behind the figures, its positions at their feet.
+    private static SwitchController Lever(GameObject l, float x)
     {
-        var g = Box("Alavanca", t, new Vector3(x, 30, 60), new Vector3(30, 60, 10), 0, "Untagged");
-        Obj("ActivatePosition", g.transform, new Vector3(0, -25, 0));
-        Obj("DeactivatePosition", g.transform, new Vector3(0, -25, 0));
-        Obj("ActivatedLeaverTransform", g.transform, Vector3.zero);
-        Obj("DeactivatedLeaverTransform", g.transform, Vector3.zero);
-        Obj("Manopla", g.transform, Vector3.zero).AddComponent<tk2dSprite>();
-        var luz = Obj("LuzSpirte", g.transform, Vector3.zero);
-        luz.AddComponent<tk2dSprite>();
-        Obj("LuzAura", luz.transform, Vector3.zero).AddComponent<tk2dSprite>();
+        var g = Obj("Alavanca", l, x, 30, -15);
+        Box(g, 30, 60);
+        Obj("ActivatePosition", g, 0, -25);
+        Obj("DeactivatePosition", g, 0, -25);
+        Kid(g, "ActivatedLeaverTransform", "DeactivatedLeaverTransform", "Manopla").AddComponent<tk2dSprite>();
+        Kid(g, "LuzSpirte").AddComponent<tk2dSprite>();
+        Kid(g, "LuzSpirte/LuzAura").AddComponent<tk2dSprite>();
         var s = g.AddComponent<SwitchController>();
         s.Targets = new GameObject[0];
         return s;
@@ -192,7 +125,7 @@ public class CharacterTests
     public void IniPullsALeverWhileMoOnlyWalksToIt()
     {
         SwitchController lever = null;
-        Load(Weights.Ini, level: t => lever = Lever(t, 0));
+        Load(Weights.Ini, level: l => lever = Lever(l, 0));
         Click(lever.transform.position);
         Run(2);
         Assert.Equal(typeof(CharacterActivatingSwitch), Get<Ini>().CurrentStateType);
@@ -274,19 +207,19 @@ public class CharacterTests
         Assert.False(Get<Ini>().BeingSwallowed);
     }
 
-    private static TriggerActivator Edge(Transform parent, string name, float x) =>
-        Box(name, parent, new Vector3(x, 30, 0), new Vector3(20, 60, 50), 0, "Untagged", true).AddComponent<TriggerActivator>();
+    // A jump or launch: its two edges, triggers 20 wide at left and right, under the controller.
+    private static void Edges<T>(GameObject l, float left, float right) where T : Component
+    {
+        var g = Obj(typeof(T).Name, l, left);
+        foreach (var (name, x) in new[] { ("LeftEdge", 0f), ("RightEdge", right - left) })
+            Box(Obj(name, g, x, 30), 20, 60, true).gameObject.AddComponent<TriggerActivator>();
+        g.AddComponent<T>();
+    }
 
     [Fact]
     public void IniKicksFatMoAndMiniIsLaunchedBeyondTheOtherEdge()
     {
-        Load(Weights.Ini, Weights.Ini | Weights.FatMo, t =>
-        {
-            var launch = Obj("Lancamento", t, new Vector3(100, 0, 75));
-            Edge(launch.transform, "LeftEdge", 0);
-            Edge(launch.transform, "RightEdge", 250);
-            launch.AddComponent<LaunchController>();
-        });
+        Load(Weights.Ini, Weights.Ini | Weights.FatMo, l => Edges<LaunchController>(l, 100, 350));
         var fatMo = Get<FatMo>();
         Assert.Equal(250, fatMo.LaunchDistance);
         Assert.True(Shown<KickButton>(fatMo));
@@ -316,14 +249,11 @@ public class CharacterTests
     [Fact]
     public void IniJumpsOverAGapBetweenTwoEdges()
     {
-        Load(Weights.Ini, groundRight: 0, level: t =>
+        Load(Weights.Ini, groundRight: 0, level: l =>
         {
-            Box("Far", t, new Vector3(400, -10, 95), new Vector3(600, 20, 50));
-            Box("Pit", t, new Vector3(50, -210, 95), new Vector3(200, 20, 50));
-            var jump = Obj("Pulo", t, new Vector3(0, 0, 75));
-            Edge(jump.transform, "LeftEdge", -15);
-            Edge(jump.transform, "RightEdge", 115);
-            jump.AddComponent<JumpController>();
+            Ground(l, 400, -10, 600, 20);
+            Ground(l, 50, -210, 200, 20);
+            Edges<JumpController>(l, -15, 115);
         });
         Click(new Vector3(300, 10));
         Run(5);
@@ -331,28 +261,29 @@ public class CharacterTests
         Assert.Equal(0, Get<Ini>().Y, 1);
     }
 
-    private static LadderController Ladder(Transform t, bool holds)
+    // A ladder behind the figures up to a ledge, held by a jail's state.
+    private static LadderController Ladder(GameObject l, bool holds)
     {
-        var g = Box("Escada", t, new Vector3(-300, 50, 60), new Vector3(30, 100, 10), 0, "Untagged");
-        var sprites = Obj("Sprites", g.transform, Vector3.zero).transform;
-        Obj("Cima", sprites, new Vector3(0, 50, 0)).AddComponent<tk2dSprite>();
-        Obj("Baixo", sprites, new Vector3(0, -50, 0)).AddComponent<tk2dSprite>();
-        Obj("Meio", sprites, Vector3.zero).AddComponent<tk2dTiledSprite>();
-        var l = g.AddComponent<LadderController>();
-        var jail = Obj("Grade", t, new Vector3(400, 0, 0));
-        Obj("LockPosition", jail.transform, Vector3.zero);
+        var g = Obj("Escada", l, -300, 50, -15);
+        Box(g, 30, 100);
+        Obj("Cima", Kid(g, "Sprites"), 0, 50).AddComponent<tk2dSprite>();
+        Obj("Baixo", Kid(g, "Sprites"), 0, -50).AddComponent<tk2dSprite>();
+        Kid(g, "Sprites/Meio").AddComponent<tk2dTiledSprite>();
+        var ladder = g.AddComponent<LadderController>();
+        var jail = Obj("Grade", l, 400);
+        Kid(jail, "LockPosition");
         jail.AddComponent<tk2dSprite>();
         jail.AddComponent<JailController>();
-        l.Constraints = new[] { new LevelConstraint { Target = jail.transform, State = holds ? 0 : 1 } };
-        Box("Top", t, new Vector3(-400, 90, 95), new Vector3(200, 20, 50));
-        return l;
+        ladder.Constraints = new[] { new LevelConstraint { Target = jail.transform, State = holds ? 0 : 1 } };
+        Ground(l, -400, 90, 200, 20);
+        return ladder;
     }
 
     [Fact]
     public void MiniClimbsALadderWhoseConstraintsHold()
     {
         LadderController ladder = null;
-        Load(level: t => ladder = Ladder(t, true));
+        Load(level: l => ladder = Ladder(l, true));
         Click(ladder.transform.position);
         Run(1.2f);
         Assert.Equal(typeof(MiniClimbing), Get<Mini>().CurrentStateType);
@@ -360,7 +291,7 @@ public class CharacterTests
         Assert.Equal(100, Get<Mini>().Y, 1);
         Assert.Equal(typeof(CharacterStandingStill), Get<Mini>().CurrentStateType);
 
-        Load(level: t => ladder = Ladder(t, false));
+        Load(level: l => ladder = Ladder(l, false));
         Click(ladder.transform.position);
         Run(2);
         Assert.Equal(0, Get<Mini>().Y, 1);
@@ -371,15 +302,16 @@ public class CharacterTests
     public void MoSmashesACrate()
     {
         CrateController crate = null;
-        Load(Weights.Mo, level: t =>
+        Load(Weights.Mo, level: l =>
         {
-            var g = Box("Caixa", t, new Vector3(300, 25, 75), new Vector3(50, 50, 30), 0, "Untagged");
+            var g = Obj("Caixa", l, 300, 25);
+            Box(g, 50, 50);
             g.AddComponent<Rigidbody>();
-            Obj("CaixaSprite", g.transform, Vector3.zero).AddComponent<tk2dClippedSprite>();
-            Obj("Sombra", g.transform, new Vector3(0, -25, 0)).AddComponent<tk2dSprite>();
-            Obj("Bonus", g.transform, Vector3.zero);
-            Obj("LeftInteractionPoint", g.transform, new Vector3(-70, -25, 0));
-            Obj("RightInteractionPoint", g.transform, new Vector3(70, -25, 0));
+            Kid(g, "CaixaSprite").AddComponent<tk2dClippedSprite>();
+            Obj("Sombra", g, 0, -25).AddComponent<tk2dSprite>();
+            Kid(g, "Bonus");
+            Obj("LeftInteractionPoint", g, -70, -25);
+            Obj("RightInteractionPoint", g, 70, -25);
             crate = g.AddComponent<CrateController>();
         });
         Click(crate.transform.position);
@@ -393,13 +325,12 @@ public class CharacterTests
     [Fact]
     public void AConveyorCarriesAStandingFigure()
     {
-        Load(Weights.Mo, level: t =>
+        Load(Weights.Mo, level: l =>
         {
-            var g = Box("Esteira", t, new Vector3(250, 0, 75), new Vector3(1, 4, 1), 9, "MovingPlatform");
-            Obj("Setas", g.transform, Vector3.zero).AddComponent<tk2dTiledSprite>();
-            Obj("Base", g.transform, Vector3.zero).AddComponent<tk2dSlicedSprite>().dimensions = new Vector2(400, 10);
-            Obj("Luz", Obj("Aparelho", g.transform, Vector3.zero).transform, Vector3.zero).AddComponent<tk2dSprite>();
-            foreach (var n in new[] { "Parafuso", "ColliderSobe", "ColliderDesce" }) Obj(n, g.transform, Vector3.zero);
+            var g = Ground(l, 250, 0, 1, 4, "MovingPlatform");
+            Kid(g, "Setas").AddComponent<tk2dTiledSprite>();
+            Kid(g, "Base").AddComponent<tk2dSlicedSprite>().dimensions = new Vector2(400, 10);
+            Kid(g, "Parafuso", "ColliderSobe", "ColliderDesce", "Aparelho/Luz").AddComponent<tk2dSprite>();
             g.AddComponent<BaggageCarouselController>().InitialDirection = BaggageCarouselController.CarouselDirection.Right;
         });
         Click(new Vector3(300, 10));
@@ -439,29 +370,9 @@ public class CharacterTests
     }
 
     [Fact]
-    public void EachFigureAnswersOnlyItsSkillsFromTheRightWeights()
-    {
-        Load();
-        var expected = new (Weights who, Skill skill, Weights from)[]
-        {
-            (Weights.Ini, Skill.ClimbIni, Weights.Mini), (Weights.Mo, Skill.ClimbMo, Weights.Mini), (Weights.Mo, Skill.ClimbMo, Weights.Ini),
-            (Weights.Mo, Skill.ClimbMo, Weights.Mini | Weights.Ini), (Weights.Ini | Weights.Mo, Skill.ClimbIniMo, Weights.Mini),
-            (Weights.Mini, Skill.Swallow, Weights.Mo), (Weights.Ini, Skill.Swallow, Weights.Mo), (Weights.Mini, Skill.GimmeAHand, Weights.Ini),
-            (Weights.FatMo, Skill.KickFatMo, Weights.Ini), (Weights.FatMo, Skill.Spit, Weights.FatMo),
-        };
-        var from = cc.Characters.Select(c => c.Weight).ToArray();
-        foreach (var c in cc.Characters)
-            foreach (Skill s in Enum.GetValues(typeof(Skill)))
-                foreach (var w in from)
-                    Assert.Equal(expected.Contains((c.Weight, s, w)) || (s == Skill.Ungroup && c is GroupedCharacter && w == c.Weight), c.RespondToSkill(s, w));
-        Assert.Equal(new[] { Skill.ClimbIni, Skill.ClimbMo, Skill.ClimbIniMo }, Get<Mini>().Skills);
-        Assert.Equal(new[] { Skill.ClimbMo, Skill.Ungroup }, Get(Weights.Mini | Weights.Ini).Skills);
-    }
-
-    [Fact]
     public void TheClimbButtonIsDisabledUnderALowCeiling()
     {
-        Load(level: t => Box("Teto", t, new Vector3(-100, 80, 75), new Vector3(100, 10, 50)));
+        Load(level: l => Ground(l, -100, 80, 100, 10));
         Assert.True(Shown<GroupButton>(Get<Ini>()));
         Assert.False(Btn<GroupButton>(Get<Ini>()).IsEnabled);
         Assert.True(Btn<GroupButton>(Get<Mo>()).IsEnabled);

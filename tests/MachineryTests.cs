@@ -10,13 +10,15 @@ using Xunit;
 using static Lvl;
 using Dict = System.Collections.Generic.Dictionary<string, object>;
 
-// Builds levels in code as the engine loads them: Managers, and the camera that places sounds.
+// Builds levels in code as the engine loads them: Scene holds Managers and the camera that places sounds;
+// Level adds what a played level holds, and Figure, Ground and Trigger its parts.
 internal static class Lvl
 {
     public static void Load(Action build, string scene = "Level")
     {
         Fresh.Start();
         AudioController.Played.Clear();
+        GA.API.Design.Events.Clear();
         Managers.RegisterManagers();
         Scene(scene, build);
         EngineHost.LoadScene(scene);
@@ -36,11 +38,11 @@ internal static class Lvl
     public static void Run(float s) => EngineHost.Run(s);
     public static void Step() => EngineHost.Step(0.02f);
 
-    public static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0)
+    public static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0, float z = 0)
     {
         var g = new GameObject(name);
         if (parent) g.transform.parent = parent.transform;
-        g.transform.localPosition = new Vector3(x, y, 0);
+        g.transform.localPosition = new Vector3(x, y, z);
         return g;
     }
 
@@ -74,18 +76,103 @@ internal static class Lvl
         return b;
     }
 
-    // A figure with the parts Character looks up, standing where it is put.
-    public static T Figure<T>(float x) where T : Character
+    // Ground, a wall or a ceiling: a box w by h centred at x, y, on the layer a click walks to.
+    public static GameObject Ground(GameObject level, float x, float y, float w, float h, string tag = "Ground")
     {
-        var g = Obj(typeof(T).Name, null, x);
+        var g = Obj(tag, level, x, y);
+        (g.layer, g.tag) = (9, tag);
+        Box(g, w, h);
+        return g;
+    }
+
+    // A figure with the parts Character looks up, its feet where it is put: the body on Ignore Raycast,
+    // a box over it that a click selects, and its skill buttons above it.
+    public static T Figure<T>(float x, float w = 20, float h = 40, GameObject parent = null, bool active = true, params Func<GameObject, Component>[] buttons) where T : Character
+    {
+        var g = Obj(typeof(T).Name, parent, x);
+        (g.tag, g.layer) = ("Player", 2);
         g.AddComponent<tk2dSprite>();
         g.AddComponent<tk2dSpriteAnimator>();
-        Kid(g, "Particulas/Seta", "Buttons", "BalloonPosition", "Particulas/Principal").AddComponent<ParticleSystem>();
-        Box(g, 20, 40);
+        Kid(g, "Offset", "Particulas/Seta", "BalloonPosition", "Particulas/Principal").AddComponent<ParticleSystem>();
+        Box(g, w, h).center = new Vector3(0, h / 2, 0);
         g.AddComponent<Rigidbody>().useGravity = false;
+        Box(Obj("Click", g, 0, h / 2), w, h, true).gameObject.layer = 8;
+        var bs = Obj("Buttons", g);
+        foreach (var b in buttons) b(Box(Obj("Button", bs, 0, h + 30), 20, 20, true).gameObject);
         var c = g.AddComponent<T>();
-        c.StartActive = true;
+        c.StartActive = active;
         return c;
+    }
+
+    // A level as the game's scenes hold one: on Scene's objects, the HUD's go-left and go-right indicators,
+    // two sections (the second locked), input, skills (all, or those given), the eight figures with
+    // gravity (Mini, Ini and Mo active) and ground from -1000 to groundRight. build adds the test's parts
+    // to the Level object, which is at the figures' depth.
+    public static Assets.Scripts.Managers.ControllerManager Level(Action<GameObject> build = null, Weights initial = Weights.Mini, Weights active = Weights.Mini | Weights.Ini | Weights.Mo,
+        float groundRight = 3000, Skill[] skills = null)
+    {
+        Load(() =>
+        {
+            Physics.gravity = new Vector3(0, -1000, 0);
+            var ctl = GameObject.Find("Controllers");
+            var cam = Kid(ctl, "CameraController");
+            cam.SetActive(true);
+            Kid(cam, "MainCamera").tag = "MainCamera";
+            var hud = Kid(cam, "HudCamera");
+            hud.transform.position = new Vector3(0, 5000, 0);
+            foreach (var n in new[] { "GoLeftIndicator", "GoRightIndicator" }) Obj(n, hud).AddComponent<tk2dUIItem>().gameObject.SetActive(false);
+            var sections = Obj("SectionsController", ctl);
+            sections.AddComponent<SectionsController>();
+            for (int i = 0; i < 2; i++)
+            {
+                var s = Obj("S" + i, sections, 2048 * i).AddComponent<Section>();
+                (s.id, s.locked, s.Size) = (i, i == 1, new Vector2(2048, 768));
+            }
+            Obj("InputController", ctl).AddComponent<InputController>();
+            Obj("SkillManager", ctl).AddComponent<SkillManager>().skills = (skills ?? Enum.GetValues<Skill>())
+                .Select(s => new SkillManager.SkillConfig { Skill = s, Enabled = true }).ToArray();
+            var chars = Kid(ctl, "CharactersController");
+            chars.transform.position = new Vector3(0, 0, 75);
+            chars.AddComponent<CharactersController>().InitialSelectedCharacter = initial;
+            T F<T>(Weights who, float x, float w, float h, params Func<GameObject, Component>[] buttons) where T : Character
+            {
+                var c = Figure<T>(x, w, h, chars, (active & who) != 0, buttons);
+                c.UseGravity = true;
+                return c;
+            }
+            void Group(string name, float w, float h, params (Weights w, float x)[] info)
+            {
+                var g = F<GroupedCharacter>(Weights.None, 0, w, h, b => b.AddComponent<UngroupButton>(), b => b.AddComponent<GroupButton>());
+                g.name = name;
+                g.GroupInfo = info.Select(u => new Assets.Scripts.Model.Characters.UngroupInfo { Weight = u.w, Offset = new Vector3(u.x, 0, 0) }).ToArray();
+            }
+            F<Mini>(Weights.Mini, -200, 40, 40, b => b.AddComponent<SwallowButton>(), b => b.AddComponent<GimmeAHandButton>());
+            F<Ini>(Weights.Ini, -100, 50, 60, b => b.AddComponent<GroupButton>(), b => b.AddComponent<SwallowButton>());
+            Group("MiniIni", 50, 100, (Weights.Mini, -50), (Weights.Ini, 0));
+            F<Mo>(Weights.Mo, 100, 80, 80, b => b.AddComponent<GroupButton>());
+            Group("MiniMo", 80, 120, (Weights.Mini, -65), (Weights.Mo, 0));
+            Group("IniMo", 80, 140, (Weights.Ini, -70), (Weights.Mo, 0));
+            Group("MiniIniMo", 80, 180, (Weights.Mini, -65), (Weights.Ini | Weights.Mo, 0), (Weights.Mini | Weights.Ini, -70), (Weights.Mo, 0));
+            F<FatMo>(Weights.FatMo, 100, 90, 85, b => b.AddComponent<SpitButton>(), b => b.AddComponent<KickButton>());
+            var level = Obj("Level", null, 0, 0, 75);
+            Ground(level, groundRight / 2 - 500, -10, groundRight + 1000, 20);
+            build?.Invoke(level);
+        });
+        Run(0.2f);
+        return Managers.Get<Assets.Scripts.Managers.ControllerManager>();
+    }
+
+    // A trigger at x for the given figures: an activator box 100 wide with a place (a child named
+    // after the figure) for each figure given.
+    public static T Trigger<T>(GameObject level, float x, Weights targets, params (Weights who, float dx)[] places) where T : TriggerControllerBase
+    {
+        var t = Obj(typeof(T).Name, level, x).AddComponent<T>();
+        (t.TargetCharacters, t.Constraints) = (targets, new LevelConstraint[0]);
+        var a = Obj("Activator", t.gameObject);
+        Box(a, 100, 200, true);
+        a.AddComponent<TriggerActivator>();
+        foreach (var p in places) Obj(p.who.ToString(), a, p.dx);
+        return t;
     }
 }
 

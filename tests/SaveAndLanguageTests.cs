@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Model;
 using UnityEngine;
@@ -38,6 +39,18 @@ public class SaveAndLanguageTests
     }
 
     [Fact]
+    public void ProgressIsSavedWhenTheGameIsPaused()
+    {
+        var file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        Restart(file);
+        new GameObject("Managers").AddComponent<Managers>();
+        Managers.Get<SaveManager>().UnlockLevel("labFase02");
+        EngineHost.Pause(true);
+        Assert.True(Restart(file).IsOpen("labFase02"));
+        File.Delete(file);
+    }
+
+    [Fact]
     public void ScoresKeepTheBestAndUnknownLevelsStoreNothing()
     {
         var save = Restart(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
@@ -59,9 +72,8 @@ public class SaveAndLanguageTests
         var save = Restart(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
         save.UnlockLevel("labFase03");
         save.UnlockLevel("labFase02");
-        Assert.True(save.IsOpen("labFase02"));
-        Assert.True(save.IsOpen("labFase03"));
-        Assert.True(save.IsOpen("labFase01"));
+        Assert.Equal(new[] { "labFase01", "labFase02", "labFase03" }, save.LevelData.Select(l => l.Name));
+        Assert.True(save.IsOpen("labFase02") && save.IsOpen("labFase03") && save.IsOpen("labFase01"));
 
         save.ResetSaveData();
         Assert.False(save.IsOpen("labFase02"));
@@ -71,7 +83,7 @@ public class SaveAndLanguageTests
     [Fact]
     public void TheLanguageSwitcherSetsTheLanguageThatLocReads()
     {
-        EngineHost.Reset();
+        Fresh.Start();
         var switcher = new GameObject("Languages");
         foreach (var name in new[] { "Btn-en", "Btn-pt" })
         {

@@ -68,6 +68,18 @@ public class TweenTests
     }
 
     [Fact]
+    public void AKilledTweenStopsShortOfItsEndAndNeverCompletes()
+    {
+        var t = Scene();
+        bool completed = false;
+        var tween = TweenNano.to(t, 1, new { localPosition = new Vector3(10, 0, 0), ease = Linear.ease, onComplete = new Action<object>(p => completed = true) });
+        EngineHost.Run(0.5f, 0.1f);
+        tween.kill();
+        EngineHost.Run(0.6f, 0.1f);
+        Assert.Equal((5f, false), (MathF.Round(t.localPosition.x, 2), completed));
+    }
+
+    [Fact]
     public void KillTweensOfOneTargetLeavesTheOthersRunning()
     {
         var a = Scene("a");
