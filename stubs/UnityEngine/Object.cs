@@ -36,7 +36,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go) go.transform.root.gameObject.keep = true;
+            if (go && go.transform.par == null) go.keep = true;
         }
     }
 
