@@ -2,7 +2,8 @@
  * The example host: it does the engine's part for the game's scripts. It builds the scenes in code
  * (Scenes.cs), registers the levels with LevelManager, and reads commands from standard input,
  * delivering them as frames, mouse, keys and HUD clicks:
- *   click X Y | drag X1 Y1 X2 Y2 | key NAME | ui NAME | wait SECONDS | show | quit
+ *   click X Y | drag X1 Y1 X2 Y2 | key NAME | ui NAME | wait SECONDS | show | pause | quit
+ * (pause: the application is paused and resumed, as when the player leaves the game and comes back).
  * Progress is kept in the PlayerPrefs file named by the first argument, else by the environment
  * variable GAME_PREFS, else PlayerPrefs.txt in the working directory.
  */
@@ -49,7 +50,7 @@ static class Program
             try
             {
                 if (!Do(a[0].ToLowerInvariant(), a))
-                    Console.WriteLine("Commands: click X Y, drag X1 Y1 X2 Y2, key NAME, ui NAME, wait SECONDS, show, quit");
+                    Console.WriteLine("Commands: click X Y, drag X1 Y1 X2 Y2, key NAME, ui NAME, wait SECONDS, show, pause, quit");
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
             {
@@ -102,6 +103,12 @@ static class Program
             case "show":
                 Show();
                 return true;
+            case "pause":
+                var saved = File.GetLastWriteTimeUtc(PlayerPrefs.FilePath);
+                EngineHost.Pause(true);
+                EngineHost.Pause(false);
+                Console.WriteLine("Progress " + (File.GetLastWriteTimeUtc(PlayerPrefs.FilePath) != saved ? "written to " : "not written to ") + PlayerPrefs.FilePath);
+                return true;
             case "quit":
                 EngineHost.Quit();
                 return true;
@@ -148,6 +155,11 @@ static class Program
             Console.WriteLine("  " + part.name + " " + part.GetType().Name + " State " + part.State);
         foreach (var g in Scenes.Shown.Where(g => g && g.activeInHierarchy))
             Console.WriteLine("  shown " + g.name + (g.transform.GetComponentInChildren<tk2dTextMesh>() is tk2dTextMesh t ? " \"" + t.text + "\"" : ""));
+        // effects, and the objects the game makes from prefabs (the chest's splash and wave, the fade overlay)
+        foreach (var g in Scenes.Effects.Concat(new[] { "SplashCai(Clone)", "BordaAgua(Clone)", "PretoFade(Clone)" }.Select(GameObject.Find)).Where(g => g && g.activeInHierarchy))
+            Console.WriteLine("  effect " + g.name + " " + P(g.transform.position) + " z " + g.transform.eulerAngles.z.ToString("0", CultureInfo.InvariantCulture)
+                + (g.GetComponent<tk2dBaseSprite>() is tk2dBaseSprite s ? " " + s.color : "") + (g.renderer && !g.renderer.enabled ? " hidden" : "")
+                + (g.transform.parent ? " under " + g.transform.parent.name : ""));
         Console.WriteLine("Sounds: " + string.Join(" ", AudioController.Played.Skip(sounds)));
         Console.WriteLine("Analytics: " + string.Join(", ", GA.API.Design.Events.Skip(events)));
         sounds = AudioController.Played.Count;

@@ -20,6 +20,8 @@ static class Scenes
     public static readonly string[] Levels = { "labFase01", "labFase02" };
     public static readonly List<TrackableBehaviour> Parts = new List<TrackableBehaviour>();
     public static readonly List<GameObject> Shown = new List<GameObject>();
+    // Effect objects, each listed by show with its position, z angle and sprite colour.
+    public static readonly List<GameObject> Effects = new List<GameObject>();
     public static int Loads;
     const int Players = 8, Collisions = 9;
     // A figure steps up onto a switch's interaction point to use it.
@@ -99,6 +101,19 @@ static class Scenes
         return g;
     }
 
+    static GameObject Fx(this GameObject g)
+    {
+        Effects.Add(g);
+        return g;
+    }
+
+    // Moves and turns to and fro, at its own pace from the start (no random phase).
+    static void Pulse(TransformPulser p)
+    {
+        (p.PulsePosition, p.PulseRotation, p.UseRandomSeed) = (new Vector3(0, 10), new Vector3(0, 0, 30), false);
+        p.PositionSpeed = p.RotationSpeed = new Vector3(0, 0.5f, 0.5f);
+    }
+
     static tk2dUIItem Button(string name, object parent, GameObject target = null, string method = "")
     {
         return Go(name, parent).Add<tk2dUIItem>(b => { b.sendMessageTarget = target; b.SendMessageOnClickMethodName = method; });
@@ -116,16 +131,18 @@ static class Scenes
     {
         Parts.Clear();
         Shown.Clear();
+        Effects.Clear();
         Loads++;
         Go("Managers").Add<Managers>();
     }
 
-    // A button per level, which loads it; Escape quits.
+    // A button per level, which loads it; Escape quits; BotaoRecarrega (2D Toolkit's demo reload) loads the selector again.
     static void Selector()
     {
         Begin();
         Go("Musica").Add<Musicas>(m => m.nomeClip = "Menu");
-        Go("Cena").Add<SaiRetornaCena>(s => s.encerra = true);
+        var exit = Go("Cena").Add<SaiRetornaCena>(s => s.encerra = true).gameObject;
+        Button("BotaoRecarrega", null, exit.Add<tk2dDemoReloadController>().gameObject, "Reload");
         foreach (var level in Levels)
         {
             var b = Button(level, null, null, "proxima_Cena");
@@ -145,10 +162,10 @@ static class Scenes
     {
         var mo = Common("Laboratorio 2", LevelManager.LevelSelector, 3, Skill.GimmeAHand,
             (Weights.Mini, 60, 140), (Weights.Ini, 220, 100), (Weights.Mo, 330, 100));
-        // section 0: a ledge (walking off its left end falls into a level reset), launch edges, the jail and its tap, a crate, balloon, finger pointer, tutorial, jump
+        // section 0: a ledge (walking to its left end walks into a level reset), launch edges, the jail and its tap, a crate, balloon, finger pointer, tutorial, jump
         Ground("Plataforma", 0, 140, 140);
         Edges<LaunchController>("Lancamento", 130, 300);
-        Trigger<ResetTriggerController>("TriggerQueda", -60, 30, t => t.ResetTo = ResetTriggerController.Options.Level);
+        Trigger<ResetTriggerController>("TriggerQueda", 15, 30, t => t.ResetTo = ResetTriggerController.Options.Level);
         var jail = Go("Jaula", null, 330, 100).Sprite();
         jail.K("LockPosition");
         jail.Add<JailController>(j => j.Target = mo);
@@ -183,9 +200,14 @@ static class Scenes
         lift.K("Roldana").Add<tk2dSpriteAnimator>();
         lift.Add<ElevatorControler>(e => e.CustomStops = new Transform[0]);
         var panelSwitch = Lever<PositionSwitchController>("Painel", 1570, lift).gameObject;
-        panelSwitch.K("BaseSprite/Luz").Add<ColorPulser>();
+        // while held, its light pulses white to red and it flashes red (no random phase or times)
+        panelSwitch.K("BaseSprite/Luz").Fx().Add<ColorPulser>(c => (c.Speed, c.PulseColor, c.UseRandomSeed) = (0.5f, Color.red, false));
         panelSwitch.K("BaseSprite/FundoLuz");
-        panelSwitch.Sprite().Add<RandomFlash>(r => r.Targets = new GameObject[0]);
+        panelSwitch.Sprite().Fx().Add<RandomFlash>(r =>
+        {
+            (r.Targets, r.FlashColor, r.BaseFlashDuration, r.BaseWaitDuration, r.FadeDuration) = (new GameObject[0], Color.red, 1, 1, 0);
+            r.FlashDurationDeviation = r.WaitDurationDeviation = 0;
+        });
         var hub = Go("Hub", null, 1600, 100).Add<CommandHubController>(h =>
         {
             h.IsActive = true;
@@ -205,14 +227,14 @@ static class Scenes
         }).gameObject.Sprite().K("Frente");
         Section(2, 2030, "Secao2", LevelTriggerController.Indicators.Right);
 
-        // section 2: claw and its buttons over water, bridge, scale and sliding door, the end
-        var claw = Claw("Garra", 2150);
+        // section 2: claw buttons, the claw hung at a figure's height over water, the mux's levers, bridge, scale and sliding door, the end
+        var claw = Claw("Garra", 2380);
         // each button's action when pressed, then when left
         var actions = new[] { "Grab", "MoveNext", "DropObject", "MovePrevious", "ReleaseClaw", "Spawn", "MoveNextCycle", "MovePreviousCycle",
             "MoveNextSimpleCycle", "MovePreviousSimpleCycle", "DropAndCycle", "None" };
         for (int i = 0; i < actions.Length; i += 2)
             ClawButton("BotaoGarra" + (i / 2 + 1), 2100 + 40 * i / 2, claw, actions[i], actions[i + 1]).WaitForFeedback = i == 0;
-        Go("Agua", null, 2350, 100, 150).Box(120, 80, true, 4, "Water");
+        Go("Agua", null, 2380, 100, 150).Box(120, 10, true, 4, "Water");
         var bridge = Bridge("Ponte", 2600);
         Lever<HydroSwitchController>("Registro", 2570, bridge);
         var door = SlidingDoor("PortaCorrer", 2840);
@@ -223,22 +245,25 @@ static class Scenes
         scale.K("BalancaPrato/BarraCor");
         scale.K("BalancaPrato/Barra");
         scale.Add<WeightScaleControler>(w => { w.Target = door; w.Targets = new GameObject[0]; w.MaximumWeight = Weights.Mo; });
-        var mux = Go("Mux").Add<CommandMuxController>(m => m.Targets = new[] { door.transform });
-        Go("Relogio").Add<AutoCommandController>(a => { a.Target = mux.transform; a.Targets = new Transform[0]; a.ExecutionInterval = 3; });
+        // the mux, off until a figure holds its lever id 0; lever id 1 then goes on through it to the sliding door
+        var mux = Go("Mux").Add<CommandMuxController>(m => m.Targets = new[] { door.transform }).gameObject;
+        Lever<SwitchController>("AlavancaMux", 2470, mux);
+        Lever<SwitchController>("AlavancaPortaMux", 2510, mux, s => s.SwitchId = 1);
+        Go("Relogio").Add<AutoCommandController>(a => { a.Target = bridge.transform; a.Targets = new Transform[0]; a.ExecutionInterval = 5; });
         Trigger<ResetTriggerController>("TriggerReset", 2900, 30, t => t.TargetCharacters = Weights.Mini);
         Trigger<EndLevelTriggerController>("TriggerFim", 2960, 30, t => { t.TargetCharacters = Weights.Ini | Weights.Mo; t.ShouldGoBackToMenu = true; });
         Go("Penhasco", null, 3040, 100).Box(30, 200).Add<TriggerActivator>().gameObject.Add<CliffController>(c => c.CliffDirection = CliffController.CliffDirections.Right);
 
-        // effects, without colliders
-        Go("Moinho", null, 300, 500).Sprite().Add<Rotation>(r => r.Speed = new Vector3(0, 0, 0.25f));
-        Go("Pendulo", null, 400, 500).Sprite().Add<RotationLocker>(r => r.Gap = 10).gameObject.Add<Rotation>(r => r.Speed = new Vector3(0, 0, 0.1f));
-        Go("Fixo", null, 500, 500).Sprite().Add<PositionLocker>();
-        Go("Pisca", null, 600, 500).Add<Renderer>().gameObject.Add<ShowHideTime>(s => s.TimeStayHided = s.TimeStayVisible = 1);
+        // effects, without colliders (Fixo's body falls, and its PositionLocker puts it back)
+        Go("Moinho", null, 300, 500).Sprite().Fx().Add<Rotation>(r => r.Speed = new Vector3(0, 0, 0.25f));
+        Go("Pendulo", null, 400, 500).Sprite().Fx().Add<RotationLocker>(r => r.Gap = 10).gameObject.Add<Rotation>(r => r.Speed = new Vector3(0, 0, 0.1f));
+        Go("Fixo", null, 500, 500).Sprite().Fx().Add<PositionLocker>().gameObject.Add<Rigidbody>();
+        Go("Pisca", null, 600, 500).Fx().Add<Renderer>().gameObject.Add<ShowHideTime>(s => s.TimeStayHided = s.TimeStayVisible = 1);
         var spinner = Go("Giro", null, 700, 500).Sprite().Add<tk2dDemoButtonController>().gameObject;
         Button("BotaoGira", hud, spinner, "SpinLeft");
         Button("BotaoPara", hud, spinner, "StopSpinning");
         var bone = Go("Boneco", null, 100, 600).Add<BoneAnimation>();
-        Go("Teste", null, 100, 600).Add<Teste>(t => t.Ini = bone);
+        Go("Teste", null, 100, 600).Fx().Add<Teste>(t => t.Ini = bone);
         Go("Caster").Add<BoxCaster>();
     }
 
@@ -275,12 +300,10 @@ static class Scenes
         var exits = Go("Cena");
         exits.Add<NovaCena>(n => { n.cenaRetorno = LevelManager.LevelSelector; n.proximaCena = next; });
         exits.Add<SaiRetornaCena>(s => { s.retorna = true; s.cenaRetorna = LevelManager.LevelSelector; });
-        exits.Add<tk2dDemoReloadController>();
         var menu = hud.Find("MenuPausa/Painel");
         Button("BotaoReinicia", menu, exits, "reinicia");
         Button("BotaoSelecao", menu, exits, "cena_Retorno");
         Button("BotaoProxima", menu, exits, "proxima_Cena");
-        Button("BotaoRecarrega", menu, exits, "Reload");
         Button("BotaoVolta", menu, exits, "voltaCena");
 
         var name = Go("NomeFase", hud).Off().Seen();
@@ -290,10 +313,10 @@ static class Scenes
         Go("TriggerNomeFase").Add<LevelNameTriggerController>(l => { l.LevelName = title; l.NameObject = name; l.FallTime = 1; l.RotateTime = 0.5f; });
         Go("FacebookController").Add<FacebookController>();
         Go("Musica").Add<Musicas>(m => m.nomeClip = "Laboratorio");
-        // The fade overlay stays across loads (DontDestroyOnLoad), with the camera it is put under.
+        // LoadingController puts the fade overlay under the HUD camera.
         var fade = Go("CameraLoading", null, 512, -9000, -1000);
         fade.Add<Camera>();
-        fade.Add<LoadingController>(l => l.cameraHUD = fade.transform);
+        fade.Add<LoadingController>(l => l.cameraHUD = hudCam.transform);
         Ground("Chao", -600, 1024 * sections + 100, 100);
         return mo;
     }
@@ -390,7 +413,7 @@ static class Scenes
         var g = Go(name, null, x, 100, 100).Box(30, 40);
         g.K("Fundo/LuzVermelha/LuzSprite");
         g.K("Fundo/LuzVerde/LuzSprite");
-        g.K("Fundo/Indicador").Add<TransformPulser>();
+        g.K("Fundo/Indicador").Add<TransformPulser>(Pulse);
         g.K("Base/BotaoBase/InteractPosition", 0, Step);
         return g.Add<ButtonController>(b =>
         {
@@ -465,7 +488,7 @@ static class Scenes
         g.K("LeftInteractionPoint", -50);
         g.K("RightInteractionPoint", 50);
         var candy = g.K("Bonus/Doce", 0, 20);
-        candy.Add<TransformPulser>();
+        candy.Fx().Add<TransformPulser>(Pulse);
         Candy(candy, 1, Candies.Banana);
         g.Add<CrateController>(c => c.FallSound = "CaixaCai");
     }
@@ -489,21 +512,23 @@ static class Scenes
         return c;
     }
 
+    // The claw hangs with its body at a figure's height (its drop is a tween the stand-ins don't run): a figure
+    // walking in during a Grab touches the body, is walked to the claw's middle and there touches the members.
     static GameObject Claw(string name, float x)
     {
-        var g = Go(name, null, x, 450);
+        var g = Go(name, null, x, 145, 100);
         g.K("Move/Corrente").Add<tk2dTiledSprite>();
         g.K("Move/Roldana");
         var body = g.K("Move/Base/CorpoGarra");
         body.K("CorpoGarraSprite").Box(40, 30).Add<TriggerAcessor>();
-        var members = body.K("MembrosGarra", 0, -30).Box(60, 30);
+        var members = body.K("MembrosGarra", 0, -30).Box(10, 30);
         members.Add<TriggerAcessor>();
         foreach (var p in new[] { "GarraEsquerda/Frente", "GarraEsquerda/Fundo", "GarraDireita/Frente", "GarraDireita/Fundo" })
             members.K(p);
         g.K("Stops/A", 0, -300);
         g.K("Stops/B", 200, -300);
         var chests = g.K("Baus");
-        var chest = chests.K("Bau", 0, -60).Box(40, 40, false, 0, "Grabbable");
+        var chest = chests.K("Bau", 0, -30).Box(30, 30, false, 0, "Grabbable");
         chest.Add<Rigidbody>();
         chest.Add<WaterSplashCollision>(w => w.box = true);
         chest.Add<ParticulaSaiAgua>(p =>
