@@ -249,7 +249,9 @@ static class Scenes
         var mux = Go("Mux").Add<CommandMuxController>(m => m.Targets = new[] { door.transform }).gameObject;
         Lever<SwitchController>("AlavancaMux", 2470, mux);
         Lever<SwitchController>("AlavancaPortaMux", 2510, mux, s => s.SwitchId = 1);
-        Go("Relogio").Add<AutoCommandController>(a => { a.Target = bridge.transform; a.Targets = new Transform[0]; a.ExecutionInterval = 5; });
+        // the timed command opens or closes a door hung in the air over section 0 every 5 s
+        var timed = Door("PortaRelogio", 850, 350);
+        Go("Relogio").Add<AutoCommandController>(a => { a.Target = timed.transform; a.Targets = new Transform[0]; a.ExecutionInterval = 5; });
         Trigger<ResetTriggerController>("TriggerReset", 2900, 30, t => t.TargetCharacters = Weights.Mini);
         Trigger<EndLevelTriggerController>("TriggerFim", 2960, 30, t => { t.TargetCharacters = Weights.Ini | Weights.Mo; t.ShouldGoBackToMenu = true; });
         Go("Penhasco", null, 3040, 100).Box(30, 200).Add<TriggerActivator>().gameObject.Add<CliffController>(c => c.CliffDirection = CliffController.CliffDirections.Right);
@@ -427,9 +429,9 @@ static class Scenes
 
     static CommandHubController.Row Row(params int[] columns) => new CommandHubController.Row { Columns = columns };
 
-    static GameObject Door(string name, float x)
+    static GameObject Door(string name, float x, float y = 100)
     {
-        var g = Go(name, null, x, 100);
+        var g = Go(name, null, x, y);
         g.K("Closed");
         g.K("Opened", 0, 220);
         g.K("PortaSprite").Box(30, 200, false, Collisions);
