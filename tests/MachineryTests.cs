@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Core;
 using Assets.Scripts.Model;
+using Assets.Scripts.Model.Characters.CharacterStates;
 using Fentenix;
 using UnityEngine;
 using Xunit;
@@ -363,11 +364,12 @@ public class MachineryTests
         Kid(g, "Move/Corrente").AddComponent<tk2dTiledSprite>();
         clawBase = Kid(g, "Move/Roldana", "Move/Base").transform;
         var body = Kid(clawBase.gameObject, "CorpoGarra/CorpoGarraSprite");
-        var members = Obj("MembrosGarra", body.transform.parent.gameObject, 0, -50);
+        // as the example host hangs it: the members, narrower than the body, just below it
+        var members = Obj("MembrosGarra", body.transform.parent.gameObject, 0, -30);
         foreach (var t in new[] { body, members })
         {
             t.AddComponent<TriggerAcessor>();
-            Box(t, 10, 10, true);
+            Box(t, t == body ? 40 : 10, 10, true);
         }
         foreach (var p in new[] { "GarraEsquerda/Frente", "GarraEsquerda/Fundo", "GarraDireita/Frente", "GarraDireita/Fundo" })
             Kid(members, p).transform.localEulerAngles = new Vector3(0, 0, 180);
@@ -467,6 +469,22 @@ public class MachineryTests
         Claw("MoveNext");
         Claw("ReleaseClaw");
         Assert.Equal(9, clawDone);
+    }
+
+    [Fact]
+    public void TheClawGrabsAFigureThatWalksIntoItAndDropsItAgain()
+    {
+        // hung with its body at Mini's head, just right of her
+        var characters = Level(l => { Claw(); claw.transform.position = new Vector3(-150, 38, 75); }).Characters;
+        var mini = characters.SelectedCharacter;
+        Claw("Grab");
+        characters.HandleClick(new Vector3(542, 394));
+        Run(1);
+        Assert.Equal((typeof(CharacterBeingGrabbed), clawBase), (mini.CurrentStateType, mini.transform.parent));
+        Claw("DropObject");
+        Run(1);
+        Assert.Equal(typeof(CharacterStandingStill), mini.CurrentStateType);
+        Assert.NotEqual(clawBase, mini.transform.parent);
     }
 
     static CommandHubController hub;
