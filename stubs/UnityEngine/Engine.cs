@@ -39,11 +39,6 @@ namespace UnityEngine
             up = new HashSet<KeyCode>(last.Except(held));
             last = new HashSet<KeyCode>(held);
         }
-        internal static void Clear()
-        {
-            held.Clear(); last.Clear(); down.Clear(); up.Clear();
-            mousePosition = Vector3.zero;
-        }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
@@ -118,8 +113,6 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        internal static void Forget() => data = null;
-
         public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => Data[key] = value ?? "";
@@ -142,7 +135,6 @@ namespace UnityEngine
             builders[path] = build;
             loaded.Remove(path);
         }
-        internal static void Clear() { builders.Clear(); loaded.Clear(); }
 
         // A prefab kept out of the scene; an unknown path gives null.
         public static Object Load(string path)

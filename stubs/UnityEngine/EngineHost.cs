@@ -64,17 +64,6 @@ namespace UnityEngine
             for (int i = (int)Math.Ceiling(seconds / step - 1e-4); i > 0; i--) Step(step);
         }
 
-        public static void Reset()
-        {
-            foreach (var g in objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
-            objects.Clear(); destroys.Clear(); coroutines.Clear(); scenes.Clear();
-            loading = false; prefabBuild = 0; pendingLevel = -1; QuitRequested = false;
-            Application.loadedLevel = 0; Application.loadedLevelName = "";
-            Time.deltaTime = Time.time = Time.timeSinceLevelLoad = 0;
-            Time.timeScale = 1; Time.frameCount = 0;
-            Input.Clear(); Resources.Clear(); Physics.Reset(); PlayerPrefs.Forget();
-        }
-
         public static void Quit()
         {
             QuitRequested = true;

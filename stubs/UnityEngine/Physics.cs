@@ -109,8 +109,6 @@ namespace UnityEngine
             return list;
         }
 
-        internal static void Reset() => contacts.Clear();
-
         // Ray against box: entry distance t >= 0 (a ray starting inside the box does not hit it).
         internal static bool Slab(Bounds b, Vector3 o, Vector3 d, out float t)
         {
