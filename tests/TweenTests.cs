@@ -43,6 +43,20 @@ public class TweenTests
     }
 
     [Fact]
+    public void ASettingsDictionaryServesTwoTweensAndBackInOutOvershootsBothEnds()
+    {
+        var a = Scene("a");
+        var b = new GameObject("b").transform;
+        var settings = new System.Collections.Generic.Dictionary<string, object> { ["localPosition"] = new Vector3(10, 0, 0), ["ease"] = Back.easeInOut };
+        TweenNano.to(a, 1, settings);
+        TweenNano.to(b, 1, settings);
+        EngineHost.Run(0.1f, 0.1f);
+        Assert.Equal((-0.375f, -0.375f), (MathF.Round(a.localPosition.x, 3), MathF.Round(b.localPosition.x, 3)));
+        EngineHost.Run(0.8f, 0.1f);
+        Assert.Equal(10.375f, b.localPosition.x, 3);
+    }
+
+    [Fact]
     public void FromStartsAtTheGivenValueAndRunsBackToTheCurrentOne()
     {
         var t = Scene();

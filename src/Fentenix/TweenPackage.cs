@@ -68,7 +68,7 @@ namespace Fentenix
 			if (MatchesObjectLiteral(vars.GetType()))
 				varsDict = AnonymousToDict(vars);
 			else if (vars is IDictionary<string, object>)
-				varsDict = vars as IDictionary<string, object>;
+				varsDict = new Dictionary<string, object>(vars as IDictionary<string, object>);
 			else
             {
                 return new TweenPackage();

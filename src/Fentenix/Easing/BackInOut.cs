@@ -4,14 +4,18 @@ namespace Fentenix.Easing
 {
     public sealed class BackInOut : Ease 
     {
-        public static SineInOut ease = new SineInOut();
+        public static BackInOut ease = new BackInOut();
+        private float overshoot;
 
-        public BackInOut() : base(null, null)
-        { }
+        public BackInOut(float overshoot = 1.70158f) : base(null, null)
+        {
+            this.overshoot = overshoot * 1.525f;
+        }
 
         public override double getRatio(double p) 
         {
-            return -0.5d * (Math.Cos(Math.PI * p) - 1d);
+            float o = this.overshoot;
+            return ((p *= 2) < 1) ? 0.5d * p * p * ((o + 1) * p - o) : 0.5d * ((p -= 2) * p * ((o + 1) * p + o) + 2);
         }
 
     }

@@ -4,7 +4,7 @@ namespace Fentenix.Easing
 {
 	public sealed class BackOut : Ease
 	{
-		public static SineOut ease = new SineOut();
+		public static BackOut ease = new BackOut();
         const double _HALF_PI = Math.PI / 2;
         private float overshoot;
 
