@@ -310,6 +310,10 @@ public class ClawController : TrackableBehaviour, ICommand
 		int idx = (int)dict.GetIfContains("Index", -1);
 		if(idx > 0 && currentStopIndex != idx)
 		{
+			if(onComplete != null)
+			{
+				onComplete(null);
+			}
 			return;
 		}
 
@@ -335,6 +339,10 @@ public class ClawController : TrackableBehaviour, ICommand
 		int idx = (int)dict.GetIfContains("Index", -1);
 		if(idx > 0 && currentStopIndex != idx)
 		{
+			if(onComplete != null)
+			{
+				onComplete(null);
+			}
 			return;
 		}
 
@@ -415,8 +423,8 @@ public class ClawController : TrackableBehaviour, ICommand
 		isClosingToGrab = false;
 		float iHeight = float.NaN;
 		Play(dropAO, DropSound, clawBase);
+		Action<object> callback = grabCallback;
 		RetractClaw(ref iHeight, onComplete: p => {
-			Action<object> callback = grabCallback;
 			Stop(dropAO);
 			Play(dropStopAO, DropStopSound, clawBase);
 			if(callback != null)

@@ -434,6 +434,7 @@ public class MachineryTests
         box.tag = "Grabbable";
         Box(box, 5, 5);
         box.AddComponent<Rigidbody>().useGravity = false;
+        claw.GetComponentInChildren<tk2dTiledSprite>().dimensions = new Vector2(0, 50);
         Claw("Grab");
         Claw("MoveNext");
         Assert.Contains("Erro", Sounds);
@@ -447,28 +448,29 @@ public class MachineryTests
         Run(1);
         Assert.Equal((2, 0), (clawDone, claw.State));
         Claw("DropObject", "Index", 2);
-        Assert.Equal(clawBase, box.transform.parent);
+        Claw("ReleaseClaw", "Index", 2);
+        Assert.Equal((clawBase, 4), (box.transform.parent, clawDone));
         Claw("DropObject");
         Assert.True(box.transform.parent == null && box.GetComponent<Rigidbody>().useGravity);
         Run(0.3f);
         Claw("Spawn");
         var spawned = clawBase.Find("Bau(Clone)").rigidbody;
-        Assert.Equal((4, false), (clawDone, spawned.useGravity));
+        Assert.Equal((6, false), (clawDone, spawned.useGravity));
         Claw("ReleaseClaw");
         Assert.True(spawned.useGravity);
         Run(1.3f);
         Claw("None");
-        Assert.Equal(6, clawDone);
+        Assert.Equal(8, clawDone);
         Claw(null);
         Run(1.4f);
-        Assert.Equal(6, clawDone);
+        Assert.Equal(8, clawDone);
         Run(0.2f);
         Claw("Dance");
         Run(1.8f);
-        Assert.Equal(8, clawDone);
+        Assert.Equal(10, clawDone);
         Claw("MoveNext");
         Claw("ReleaseClaw");
-        Assert.Equal(9, clawDone);
+        Assert.Equal(11, clawDone);
     }
 
     [Fact]
