@@ -60,6 +60,7 @@ public class ClawController : TrackableBehaviour, ICommand
 	bool isDroppingToGrab;
 	bool isClosingToGrab;
 	bool isMoovingToStop;
+	int moovesToStop;
 
 	int cpStop;
 	bool cpIgnore;
@@ -735,6 +736,7 @@ public class ClawController : TrackableBehaviour, ICommand
 
 		ease = ease ?? Linear.ease;
 		isMoovingToStop = true;
+		moovesToStop++;
 		To(clawSupport, duration, new
 		{
 			Vec3 = new Vector3(stop.localPosition.x, 0, 0),
@@ -747,7 +749,7 @@ public class ClawController : TrackableBehaviour, ICommand
 				{
 					onComplete(null);
 				}
-				isMoovingToStop = false;
+				isMoovingToStop = --moovesToStop > 0;
 			})
 		});
 

@@ -407,23 +407,26 @@ public class MachineryTests
         Run(1.5f);
         Assert.Equal((1, 4, "Bau(Clone)"), (claw.State, clawDone, clawBase.Find("Bau(Clone)").name));
         Claw("MoveNextSimpleCycle");
-        Run(3.2f);
+        Run(2.5f);
+        Claw("Grab");
+        Assert.Equal(5, clawDone);
+        Run(0.7f);
         Assert.Equal(1, claw.State);
         Claw("MovePreviousCycle");
         Step();
         Assert.Equal(0, claw.State);
         Claw("MovePreviousCycle");
         Run(1.2f);
-        Assert.Equal((1, 7), (claw.State, clawDone));
+        Assert.Equal((1, 8), (claw.State, clawDone));
         Claw("MovePreviousSimpleCycle");
         Step();
         Assert.Equal(2, claw.State);
         Run(1.1f);
         var held = clawBase.Find("Bau(Clone)").rigidbody;
         Claw("DropAndCycle");
-        Assert.Equal((1, 8, true), (claw.State, clawDone, held.useGravity));
+        Assert.Equal((1, 9, true), (claw.State, clawDone, held.useGravity));
         Run(3.9f);
-        Assert.Equal((1, 9, false), (claw.State, clawDone, clawBase.Find("Bau(Clone)").rigidbody.useGravity));
+        Assert.Equal((1, 10, false), (claw.State, clawDone, clawBase.Find("Bau(Clone)").rigidbody.useGravity));
     }
 
     [Fact]
