@@ -77,7 +77,7 @@ public class DoorControler : TrackableBehaviour, ICommand
     {
         double duration = instant ? 0 : Duration;
         Vector3 target = stop == DoorStates.Closed ? opened.position : closed.position;
-        if(stop == currentState)
+        if(stop == currentState && !isTweening)
         {
             return;
         }
@@ -116,6 +116,7 @@ public class DoorControler : TrackableBehaviour, ICommand
            p =>
            {
                this.State = (int)stop;
+               isTweening = false;
                foreach(ParticleSystem movementParticle in movementParticles)
                {
                    movementParticle.Stop();

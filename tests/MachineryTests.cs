@@ -649,8 +649,10 @@ public class MachineryTests
         lift.Execute(null);
         Run(3.1f);
         Assert.Equal((1, 1, 1, 1, 1), (door.State, slide.State, bridge.State, lift.State, scale.State));
+        door.Execute(null);
+        Run(1);
         checkpoint.LoadCheckpoint();
-        Assert.Equal((0, 0, 0, 0, 0, true), (door.State, slide.State, bridge.State, lift.State, scale.State, On(slide, "Colisao")));
+        Assert.Equal((0, 0, 0, 0, 0, true, 0f), (door.State, slide.State, bridge.State, lift.State, scale.State, On(slide, "Colisao"), Y(door, "PortaSprite")));
         (mini.transform.position, mo.transform.position) = (Vector3.zero, new Vector3(300, 0, 0));
         Run(3.1f);
         Assert.Equal((0, true), (slide.State, On(slide, "Colisao")));
