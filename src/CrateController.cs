@@ -192,6 +192,8 @@ public class CrateController : TrackableBehaviour, IInteract
 
     public void ResetCrate()
     {
+        currentState = CrateState.Intact;
+        isInteracting = false;
         transform.localPosition = cpPosition;
         gameObject.collider.enabled = true;
         gameObject.rigidbody.useGravity = true;

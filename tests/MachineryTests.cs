@@ -342,6 +342,8 @@ public class MachineryTests
         CrateController crate = null;
         Load(() => crate = Crate(100, 0));
         Run(0.2f);
+        var checkpoint = Managers.Get<Assets.Scripts.Managers.CheckpointManager>();
+        checkpoint.SetCheckpoint();
         var candy = crate.transform.Find("Bonus/Doce");
         Assert.False(On(crate, "Bonus"));
         Assert.True(crate.Interact(new Vector3(50, 0, 0)));
@@ -351,6 +353,13 @@ public class MachineryTests
         Assert.Equal(new Rect(0.5f, 0, 0.5f, 1), crate.transform.Find("CaixaSprite").GetComponent<tk2dClippedSprite>().ClipRect);
         Run(0.5f);
         Assert.Equal((true, true), (candy.collider.enabled, candy.GetComponent<TransformPulser>().IsActive));
+        // restored at a checkpoint load, it breaks again and a later checkpoint restores it again
+        checkpoint.LoadCheckpoint();
+        checkpoint.SetCheckpoint();
+        crate.Interact(new Vector3(50, 0, 0));
+        Run(0.3f);
+        checkpoint.LoadCheckpoint();
+        Assert.Equal((0, true, true), (crate.State, On(crate, "CaixaSprite"), crate.collider.enabled));
     }
 
     static ClawController claw;
