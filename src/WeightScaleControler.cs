@@ -221,7 +221,11 @@ public class WeightScaleControler: TrackableBehaviour
 		// If scale is not only instanciating but it really has changed position we should play the activate sound.
 		if (!instant)
 		{
-			if (Mathf.Abs(Mathf.Clamp01(targetWeight) - Mathf.Clamp01(currentWeightFloat)) < 0.001f) return;
+			if (Mathf.Abs(Mathf.Clamp01(targetWeight) - Mathf.Clamp01(currentWeightFloat)) < 0.001f)
+			{
+				currentWeight = weight;
+				return;
+			}
 			Play(activateAO, ActivateSound);
 		}
 

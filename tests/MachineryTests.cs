@@ -627,6 +627,9 @@ public class MachineryTests
         mo.transform.position = Vector3.zero;
         Run(1.1f);
         Assert.Equal((1, 2), (first.Got.Count, Sounds.Count));
+        ini.transform.position = new Vector3(300, 0, 0);
+        Run(1.1f);
+        Assert.Equal((1, 1), (scale.State, first.Got.Count));
         ini.transform.position = mo.transform.position = new Vector3(300, 0, 0);
         Run(1.1f);
         Assert.Equal((0, 2, 2), (scale.State, first.Got.Count, second.Got.Count));
