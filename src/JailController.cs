@@ -32,6 +32,7 @@ public class JailController : TrackableBehaviour, ICommand
 
 	private void Start()
 	{
+		lockPosition = transform.FindChild("LockPosition").transform.position;
 		if (Target != null)
 		{
 			targetInitialPosition = Target.transform.position;
@@ -42,7 +43,6 @@ public class JailController : TrackableBehaviour, ICommand
 			if (character != null) character.IsLocked = true;
 		}
 		
-		lockPosition = transform.FindChild("LockPosition").transform.position;
 		sprite = GetComponent<tk2dBaseSprite>();
 		jailClosedSpriteId = sprite.GetSpriteIdByName(JailClosedSpriteName);
 		jailOpenedSpriteId = sprite.GetSpriteIdByName(JailOpenedSpriteName);

@@ -270,7 +270,7 @@ public class MachineryTests
             jail.Target = (mini = Figure<Mini>(300)).gameObject;
         });
         Run(0.1f);
-        Assert.Equal((true, false, new Vector3(10, 20, 0)), (mini.IsLocked, mini.rigidbody.useGravity, mini.transform.position));
+        Assert.Equal((true, false, new Vector3(10, 0, 0)), (mini.IsLocked, mini.rigidbody.useGravity, mini.transform.position));
         jail.Execute(null);
         Step();
         Assert.Equal((false, true, 1), (mini.IsLocked, mini.rigidbody.useGravity, jail.State));
