@@ -41,7 +41,7 @@ public class HydroSwitchController : SwitchControllerBase
 			if(leaverBase.transform.localPosition.y * shakeDirection > absDestination)
 			{
 				shakeDirection *= -1;
-				destination = Random.Range(1,2) * shakeDirection;
+				destination = Random.Range(1f, 2f) * shakeDirection;
 			}
 		}
 	}

@@ -39,7 +39,7 @@ public class WaterTapController : SwitchControllerBase
 			if ( leaverBase.transform.localPosition.y * shakeDirection > dest)
 			{   
 				shakeDirection *= -1;
-				destination = Random.Range(1,2) * shakeDirection;
+				destination = Random.Range(1f, 2f) * shakeDirection;
 			}
 
 		}
