@@ -55,8 +55,8 @@ public class LadderController : MonoBehaviour, IInteract
 		ladderTopSprite = ladderTop.GetComponent<tk2dBaseSprite>();
 		ladderBotSprite = ladderBot.GetComponent<tk2dBaseSprite>();
 		ladderMidSprite = ladderMid.GetComponent<tk2dTiledSprite>();
-		topSize = ladderBotSprite.GetBounds().size.y;
-		botSize = ladderTopSprite.GetBounds().size.y;
+		topSize = ladderTopSprite.GetBounds().size.y;
+		botSize = ladderBotSprite.GetBounds().size.y;
 	}
 
 	protected virtual void Update()
