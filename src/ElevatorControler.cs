@@ -91,6 +91,7 @@ public class ElevatorControler : TrackableBehaviour, ICommand
         
         this.Stop(movingAO);
         KillAllTweens();
+        isTweening = false;
         GoTo(cpStopIndex, true);
     }
 
@@ -129,7 +130,7 @@ public class ElevatorControler : TrackableBehaviour, ICommand
         To(elevatorBase, duration, new eg<Vector3, Ease>(stopPosition, ease), null);
         if(!instant)
         {
-            string animationName = stopIndex < this.CurrentStopIndex ? "Desce" : "Sobe";
+            string animationName = stopIndex < this.CurrentStopIndex ? "Sobe" : "Desce";
             foreach(tk2dSpriteAnimator roldana in roldanaAnimators)
             {
                 roldana.Play(animationName);
