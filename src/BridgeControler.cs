@@ -14,7 +14,7 @@ public class BridgeControler : TrackableBehaviour, ICommand
         Opened
     }
 	
-	protected static readonly Fentenix.Easing.Ease easeOut = Fentenix.Easing.Quad.easeInOut;
+	protected static readonly Fentenix.Easing.Ease easeOut = Fentenix.Easing.Quad.easeOut;
 	protected static readonly Fentenix.Easing.Ease easeInOut = Fentenix.Easing.Quad.easeInOut;
 	
     [Range(0,5)]public float Duration = 2;
