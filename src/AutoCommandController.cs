@@ -51,6 +51,6 @@ public class AutoCommandController : MonoBehaviour {
     }
 
     protected float GetRandomTime() {
-        return Random.Range(this.ExecutionInterval - this.PercentageVariation, this.ExecutionInterval + this.PercentageVariation);
+        return Random.Range(this.ExecutionInterval * (1 - this.PercentageVariation), this.ExecutionInterval * (1 + this.PercentageVariation));
     }
 }
