@@ -135,7 +135,7 @@ public class OnePositionSwitchController : SwitchControllerBase {
 			
 		if(executeCommand)
 		{
-			TweenNano.delayedCall(0.35f, (p) =>
+			DelayedCall(0.35f, (p) =>
 			{
 				Animate(state, false);
 				Play(activateAO, ActivateSound);
