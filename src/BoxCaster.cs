@@ -41,6 +41,7 @@ class BoxCaster: MonoBehaviour
 	private void cleanup()
 	{
 		checking = false;
+		boxCollider.enabled = false;
 		collisions.Clear();
 	}
 }
