@@ -60,6 +60,7 @@ public class ClawController : TrackableBehaviour, ICommand
 	bool isDroppingToGrab;
 	bool isClosingToGrab;
 	bool isMoovingToStop;
+	int moovesToStop;
 
 	int cpStop;
 	bool cpIgnore;
@@ -310,6 +311,10 @@ public class ClawController : TrackableBehaviour, ICommand
 		int idx = (int)dict.GetIfContains("Index", -1);
 		if(idx > 0 && currentStopIndex != idx)
 		{
+			if(onComplete != null)
+			{
+				onComplete(null);
+			}
 			return;
 		}
 
@@ -335,6 +340,10 @@ public class ClawController : TrackableBehaviour, ICommand
 		int idx = (int)dict.GetIfContains("Index", -1);
 		if(idx > 0 && currentStopIndex != idx)
 		{
+			if(onComplete != null)
+			{
+				onComplete(null);
+			}
 			return;
 		}
 
@@ -415,8 +424,8 @@ public class ClawController : TrackableBehaviour, ICommand
 		isClosingToGrab = false;
 		float iHeight = float.NaN;
 		Play(dropAO, DropSound, clawBase);
+		Action<object> callback = grabCallback;
 		RetractClaw(ref iHeight, onComplete: p => {
-			Action<object> callback = grabCallback;
 			Stop(dropAO);
 			Play(dropStopAO, DropStopSound, clawBase);
 			if(callback != null)
@@ -727,6 +736,7 @@ public class ClawController : TrackableBehaviour, ICommand
 
 		ease = ease ?? Linear.ease;
 		isMoovingToStop = true;
+		moovesToStop++;
 		To(clawSupport, duration, new
 		{
 			Vec3 = new Vector3(stop.localPosition.x, 0, 0),
@@ -739,7 +749,7 @@ public class ClawController : TrackableBehaviour, ICommand
 				{
 					onComplete(null);
 				}
-				isMoovingToStop = false;
+				isMoovingToStop = --moovesToStop > 0;
 			})
 		});
 

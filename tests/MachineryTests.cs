@@ -270,7 +270,7 @@ public class MachineryTests
             jail.Target = (mini = Figure<Mini>(300)).gameObject;
         });
         Run(0.1f);
-        Assert.Equal((true, false, new Vector3(10, 20, 0)), (mini.IsLocked, mini.rigidbody.useGravity, mini.transform.position));
+        Assert.Equal((true, false, new Vector3(10, 0, 0)), (mini.IsLocked, mini.rigidbody.useGravity, mini.transform.position));
         jail.Execute(null);
         Step();
         Assert.Equal((false, true, 1), (mini.IsLocked, mini.rigidbody.useGravity, jail.State));
@@ -342,6 +342,8 @@ public class MachineryTests
         CrateController crate = null;
         Load(() => crate = Crate(100, 0));
         Run(0.2f);
+        var checkpoint = Managers.Get<Assets.Scripts.Managers.CheckpointManager>();
+        checkpoint.SetCheckpoint();
         var candy = crate.transform.Find("Bonus/Doce");
         Assert.False(On(crate, "Bonus"));
         Assert.True(crate.Interact(new Vector3(50, 0, 0)));
@@ -351,6 +353,13 @@ public class MachineryTests
         Assert.Equal(new Rect(0.5f, 0, 0.5f, 1), crate.transform.Find("CaixaSprite").GetComponent<tk2dClippedSprite>().ClipRect);
         Run(0.5f);
         Assert.Equal((true, true), (candy.collider.enabled, candy.GetComponent<TransformPulser>().IsActive));
+        // restored at a checkpoint load, it breaks again and a later checkpoint restores it again
+        checkpoint.LoadCheckpoint();
+        checkpoint.SetCheckpoint();
+        crate.Interact(new Vector3(50, 0, 0));
+        Run(0.3f);
+        checkpoint.LoadCheckpoint();
+        Assert.Equal((0, true, true), (crate.State, On(crate, "CaixaSprite"), crate.collider.enabled));
     }
 
     static ClawController claw;
@@ -407,23 +416,26 @@ public class MachineryTests
         Run(1.5f);
         Assert.Equal((1, 4, "Bau(Clone)"), (claw.State, clawDone, clawBase.Find("Bau(Clone)").name));
         Claw("MoveNextSimpleCycle");
-        Run(3.2f);
+        Run(2.5f);
+        Claw("Grab");
+        Assert.Equal(5, clawDone);
+        Run(0.7f);
         Assert.Equal(1, claw.State);
         Claw("MovePreviousCycle");
         Step();
         Assert.Equal(0, claw.State);
         Claw("MovePreviousCycle");
         Run(1.2f);
-        Assert.Equal((1, 7), (claw.State, clawDone));
+        Assert.Equal((1, 8), (claw.State, clawDone));
         Claw("MovePreviousSimpleCycle");
         Step();
         Assert.Equal(2, claw.State);
         Run(1.1f);
         var held = clawBase.Find("Bau(Clone)").rigidbody;
         Claw("DropAndCycle");
-        Assert.Equal((1, 8, true), (claw.State, clawDone, held.useGravity));
+        Assert.Equal((1, 9, true), (claw.State, clawDone, held.useGravity));
         Run(3.9f);
-        Assert.Equal((1, 9, false), (claw.State, clawDone, clawBase.Find("Bau(Clone)").rigidbody.useGravity));
+        Assert.Equal((1, 10, false), (claw.State, clawDone, clawBase.Find("Bau(Clone)").rigidbody.useGravity));
     }
 
     [Fact]
@@ -434,6 +446,7 @@ public class MachineryTests
         box.tag = "Grabbable";
         Box(box, 5, 5);
         box.AddComponent<Rigidbody>().useGravity = false;
+        claw.GetComponentInChildren<tk2dTiledSprite>().dimensions = new Vector2(0, 50);
         Claw("Grab");
         Claw("MoveNext");
         Assert.Contains("Erro", Sounds);
@@ -447,28 +460,29 @@ public class MachineryTests
         Run(1);
         Assert.Equal((2, 0), (clawDone, claw.State));
         Claw("DropObject", "Index", 2);
-        Assert.Equal(clawBase, box.transform.parent);
+        Claw("ReleaseClaw", "Index", 2);
+        Assert.Equal((clawBase, 4), (box.transform.parent, clawDone));
         Claw("DropObject");
         Assert.True(box.transform.parent == null && box.GetComponent<Rigidbody>().useGravity);
         Run(0.3f);
         Claw("Spawn");
         var spawned = clawBase.Find("Bau(Clone)").rigidbody;
-        Assert.Equal((4, false), (clawDone, spawned.useGravity));
+        Assert.Equal((6, false), (clawDone, spawned.useGravity));
         Claw("ReleaseClaw");
         Assert.True(spawned.useGravity);
         Run(1.3f);
         Claw("None");
-        Assert.Equal(6, clawDone);
+        Assert.Equal(8, clawDone);
         Claw(null);
         Run(1.4f);
-        Assert.Equal(6, clawDone);
+        Assert.Equal(8, clawDone);
         Run(0.2f);
         Claw("Dance");
         Run(1.8f);
-        Assert.Equal(8, clawDone);
+        Assert.Equal(10, clawDone);
         Claw("MoveNext");
         Claw("ReleaseClaw");
-        Assert.Equal(9, clawDone);
+        Assert.Equal(11, clawDone);
     }
 
     [Fact]
@@ -613,6 +627,9 @@ public class MachineryTests
         mo.transform.position = Vector3.zero;
         Run(1.1f);
         Assert.Equal((1, 2), (first.Got.Count, Sounds.Count));
+        ini.transform.position = new Vector3(300, 0, 0);
+        Run(1.1f);
+        Assert.Equal((1, 1), (scale.State, first.Got.Count));
         ini.transform.position = mo.transform.position = new Vector3(300, 0, 0);
         Run(1.1f);
         Assert.Equal((0, 2, 2), (scale.State, first.Got.Count, second.Got.Count));
@@ -644,8 +661,10 @@ public class MachineryTests
         lift.Execute(null);
         Run(3.1f);
         Assert.Equal((1, 1, 1, 1, 1), (door.State, slide.State, bridge.State, lift.State, scale.State));
+        door.Execute(null);
+        Run(1);
         checkpoint.LoadCheckpoint();
-        Assert.Equal((0, 0, 0, 0, 0, true), (door.State, slide.State, bridge.State, lift.State, scale.State, On(slide, "Colisao")));
+        Assert.Equal((0, 0, 0, 0, 0, true, 0f), (door.State, slide.State, bridge.State, lift.State, scale.State, On(slide, "Colisao"), Y(door, "PortaSprite")));
         (mini.transform.position, mo.transform.position) = (Vector3.zero, new Vector3(300, 0, 0));
         Run(3.1f);
         Assert.Equal((0, true), (slide.State, On(slide, "Colisao")));
