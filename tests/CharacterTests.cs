@@ -96,6 +96,8 @@ public class CharacterTests
     {
         Load();
         var mini = Get<Mini>();
+        // A pop with only the bottom state on the stack is refused.
+        mini.PopState();
         mini.HandleFalling();
         Assert.Equal(typeof(CharacterStandingStill), mini.CurrentStateType);
         mini.HandleMoveRequest(new Vector3(-400, 0));

@@ -57,9 +57,9 @@ namespace Assets.Scripts.Core.StateMachine
 
         public void PopState()
         {
-            if (!this.isStateInterruptable) return;
+            if (!this.isStateInterruptable || this.stateStack.Count == 1) return;
             // The popped state gets End, and the state beneath it gets Begin again, which resumes
-            // it.
+            // it. The bottom default state is never popped.
             this.stateStack.Pop().End();
             this.topState.Begin();
         }
