@@ -135,6 +135,15 @@ public class CharacterTests
         Click(new Vector3(-150, 10));
         Run(1);
         Assert.Equal(0, lever.State);
+        // A lever at Ini's own height: she pulls it and lets go again.
+        foreach (var p in new[] { "ActivatePosition", "DeactivatePosition" })
+            lever.transform.Find(p).position = new Vector3(0, Get<Ini>().Y, lever.transform.position.z);
+        Click(lever.transform.position);
+        Run(2);
+        Assert.Equal(1, lever.State);
+        Click(new Vector3(-150, 10));
+        Run(1);
+        Assert.Equal(0, lever.State);
 
         Click(Get<Mo>());
         Click(lever.transform.position);

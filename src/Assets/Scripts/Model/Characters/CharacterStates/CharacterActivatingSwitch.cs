@@ -54,16 +54,16 @@ namespace Assets.Scripts.Model.Characters.CharacterStates
 			Vector3 animatorPosition = character.transform.position;
 			animatorPosition.x = x;
 			
-			// The figure rises 3 units per frame until it passes the target height, then snaps
-			// down to it on the next frame. For example, starting at 0 with a target of 7, y goes
-			// 3, 6, 9, then 7. A figure that starts above the target snaps on the first frame.
+			// The figure rises 3 units per frame until it reaches or passes the target height, then
+			// snaps to it on the next frame. For example, starting at 0 with a target of 7, y goes
+			// 3, 6, 9, then 7. A figure that starts at or above the target snaps on the first frame.
 			if (isClimbing) { //está subindo escadinha 
 				float destinationHeight = interactionTransform.position.y - character.Offset.y;
 			
-				if (animatorPosition.y != destinationHeight) {
+				if (animatorPosition.y != destinationHeight || !sit) {
 				
 					//ainda não chegou, mas já está abaixado
-					if (animatorPosition.y > destinationHeight && !sit) {
+					if (animatorPosition.y >= destinationHeight && !sit) {
 						sit = true;
 						character.PlayAnimation ("Parado");
 					}
