@@ -60,7 +60,7 @@ public class TutorialTriggerController : TriggerControllerBase
 
 	protected override void OnTriggerActivatorEnter(TriggerActivator target, Character character)
 	{
-		if (character.Weight == DeactivateOnCharacter)
+		if ((character.Weight & ~DeactivateOnCharacter) == Weights.None)
 		{
 			IsActive = false;
 			return;

@@ -184,7 +184,7 @@ public class TriggerTests
             Obj("BotaoFecha", shown.gameObject).AddComponent<tk2dUIItem>();
             off = Trigger<TutorialTriggerController>(l, -600, Weights.Mini | Weights.Ini);
             off.ActivationType = TriggerControllerBase.TriggerType.Any;
-            off.DeactivateOnCharacter = Weights.Ini;
+            off.DeactivateOnCharacter = Weights.Ini | Weights.Mo;
             off.Panel = kept = Obj("Painel2", l).transform;
             Obj("BotaoFecha", kept.gameObject).AddComponent<tk2dUIItem>();
             shown.gameObject.SetActive(false);
