@@ -50,10 +50,12 @@ public class AppTests
         levels.ReloadLevel();
         Step();
         Assert.Equal(("labFase02", false, true), (Application.loadedLevelName, (bool)mark, (bool)GameObject.Find("Marca")));
-        levels.LoadNextLevel();
-        Step();
-        Assert.Equal("labFase02", Application.loadedLevelName);
         levels.LoadLevelSelector();
+        Step();
+        Assert.Equal(LevelManager.LevelSelector, Application.loadedLevelName);
+        // After the last level, the next is the selector.
+        EngineHost.LoadScene("labFase02");
+        levels.LoadNextLevel();
         Step();
         Assert.Equal(LevelManager.LevelSelector, Application.loadedLevelName);
     }

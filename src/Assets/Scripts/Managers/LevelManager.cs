@@ -94,7 +94,7 @@ namespace Assets.Scripts.Managers
 
         public void LoadNextLevel()
         {
-            LoadLevel(GetNextLevelName());
+            LoadLevel(GetNextLevelName() ?? LevelSelector);
         }
 
         public void ReloadLevel()
