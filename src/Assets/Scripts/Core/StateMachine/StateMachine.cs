@@ -2,8 +2,8 @@
  * Stack of IState objects where only the top state runs. Update forwards to that state, PushState
  * and PopState add and remove temporary states, and SetState and Reset unwind back to the bottom
  * state given to the constructor. Each change calls End on the state leaving the top and Begin on
- * the one reaching it. Any change except a forced push or set is refused while the top state
- * reports it is not interruptable.
+ * the one reaching it. Any change except a forced push or set, or a Reset, is refused while the
+ * top state reports it is not interruptable.
  */
 using System;
 using System.Collections.Generic;
@@ -51,6 +51,7 @@ namespace Assets.Scripts.Core.StateMachine
         public void PushState(IState state, bool force = false)
         {
             if (!this.isStateInterruptable && !force) return;
+            this.topState.End();
             this.stateStack.Push(state);
             this.topState.Begin();
         }
@@ -73,8 +74,8 @@ namespace Assets.Scripts.Core.StateMachine
         {
             if (!this.isStateInterruptable && !force) return;
 
-            // Only the current top receives End. States popped beneath it are discarded without
-            // End, and the bottom default state stays, so newState sits on top of it.
+            // Only the current top receives End. States beneath it got End when they were covered,
+            // and the bottom default state stays, so newState sits on top of it.
             this.topState.End();
             while (this.stateStack.Count > 1)
                 this.stateStack.Pop();
