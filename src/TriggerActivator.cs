@@ -84,6 +84,7 @@ public class TriggerActivator : MonoBehaviour {
 		}
 		
         currentWeight = currentWeight & ~character.Weight;
+        character.ActiveChanged -= this.OnCharacterActiveChanged;
 		
 		if (this.TriggerExit != null) {
 			TriggerExit(this, character);
