@@ -96,6 +96,8 @@ public class CharacterTests
     {
         Load();
         var mini = Get<Mini>();
+        // A pop with only the bottom state on the stack is refused.
+        mini.PopState();
         mini.HandleFalling();
         Assert.Equal(typeof(CharacterStandingStill), mini.CurrentStateType);
         mini.HandleMoveRequest(new Vector3(-400, 0));
@@ -129,6 +131,15 @@ public class CharacterTests
         Click(lever.transform.position);
         Run(2);
         Assert.Equal(typeof(CharacterActivatingSwitch), Get<Ini>().CurrentStateType);
+        Assert.Equal(1, lever.State);
+        Click(new Vector3(-150, 10));
+        Run(1);
+        Assert.Equal(0, lever.State);
+        // A lever at Ini's own height: she pulls it and lets go again.
+        foreach (var p in new[] { "ActivatePosition", "DeactivatePosition" })
+            lever.transform.Find(p).position = new Vector3(0, Get<Ini>().Y, lever.transform.position.z);
+        Click(lever.transform.position);
+        Run(2);
         Assert.Equal(1, lever.State);
         Click(new Vector3(-150, 10));
         Run(1);
