@@ -34,7 +34,7 @@ public class TriggerActivator : MonoBehaviour {
 			return;
 		}
         
-		bool testeFant = (int)currentWeight == 0 || (currentWeight & character.Weight) == 0;
+		bool testeFant = currentWeight == Weights.None || (currentWeight & character.Weight) == 0;
 		
 		if (testeFant) {
         	currentWeight = currentWeight | character.Weight;
@@ -45,7 +45,7 @@ public class TriggerActivator : MonoBehaviour {
         }
 	}
     private void OnCharacterActiveChanged(Character character) {
-        bool testeFant = (int)currentWeight == 0 || (currentWeight & character.Weight) == 0;
+        bool testeFant = currentWeight == Weights.None || (currentWeight & character.Weight) == 0;
         if (!testeFant && !character.IsActive) {
             this.OnTriggerExit(character.collider);
         }

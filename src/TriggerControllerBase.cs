@@ -73,7 +73,7 @@ public class TriggerControllerBase: MiniIniMoBehaviour
 			t.TriggerEnter += OnTriggerActivatorEnter;
 			t.TriggerStay += OnTriggerActivatorStay;
 			t.TriggerExit += OnTriggerActivatorExit;
-			currentWeights.Add(t, 0);
+			currentWeights.Add(t, Weights.None);
 		}
 
 		foreach (var item in Constraints)
