@@ -166,7 +166,7 @@ public class TriggerControllerBase: MiniIniMoBehaviour
 			return;
 		}
 		
-		if (!(wereConstraintsValid))
+		if (!wereConstraintsValid)
 		{
 			Execute();
 
