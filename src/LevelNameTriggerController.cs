@@ -32,7 +32,7 @@ public class LevelNameTriggerController : MiniIniMoBehaviour
 
 
 				NameObject.SetActive(true);
-				ExplodeLeaves = NameObject.transform.FindChild("ExplodeFolha").GetComponent<ParticleSystem>() as ParticleSystem;
+				ExplodeLeaves = NameObject.transform.FindChild("ExplodeFolha").GetComponent<ParticleSystem>();
 
 				Transform offset = NameObject.transform.FindChild("Offset");
 
