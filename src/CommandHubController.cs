@@ -70,7 +70,6 @@ public class CommandHubController : TrackableBehaviour, ICommand
 
     protected void UpdateState(int id, bool state)
     {
-        int prevState = currentState;
         if (id == 0)
         {
             IsActive = state;
