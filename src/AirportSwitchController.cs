@@ -187,7 +187,7 @@ public class AirportSwitchController : SwitchControllerBase
 			numActiveTargets			= 0;
 			Animate(SwitchStates.Deactivated, false, true);
 			currentState				= SwitchStates.Deactivated;
-			State 						= 0;
+			State 						= (int)SwitchStates.Deactivated;
 		}
 	}
 	
