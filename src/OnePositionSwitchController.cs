@@ -135,7 +135,7 @@ public class OnePositionSwitchController : SwitchControllerBase {
 			
 		if(executeCommand)
 		{
-			DelayedCall(0.35f, (p) =>
+			DelayedCall(animationDelay, (p) =>
 			{
 				Animate(state, false);
 				Play(activateAO, ActivateSound);
