@@ -25,10 +25,10 @@ class BoxCaster: MonoBehaviour
 
 	public int CheckCollisions(BoxCollider subject, Vector3 position)
 	{
-		var size = position + subject.bounds.size;
-		Debug.Log(position + ", " + size);
-		boxCollider.center = (position + size) / 2;
-		boxCollider.size = size - position;
+		var end = position + subject.bounds.size;
+		Debug.Log(position + ", " + end);
+		boxCollider.center = (position + end) / 2;
+		boxCollider.size = end - position;
 		checking = true;
 		boxCollider.enabled = true;
 
