@@ -34,9 +34,9 @@ public class TriggerActivator : MonoBehaviour {
 			return;
 		}
         
-		bool testeFant = currentWeight == Weights.None || (currentWeight & character.Weight) == 0;
+		bool isOutside = currentWeight == Weights.None || (currentWeight & character.Weight) == 0;
 		
-		if (testeFant) {
+		if (isOutside) {
         	currentWeight = currentWeight | character.Weight;
             character.ActiveChanged += this.OnCharacterActiveChanged;
             if (this.TriggerEnter != null) {
@@ -45,8 +45,8 @@ public class TriggerActivator : MonoBehaviour {
         }
 	}
     private void OnCharacterActiveChanged(Character character) {
-        bool testeFant = currentWeight == Weights.None || (currentWeight & character.Weight) == 0;
-        if (!testeFant && !character.IsActive) {
+        bool isOutside = currentWeight == Weights.None || (currentWeight & character.Weight) == 0;
+        if (!isOutside && !character.IsActive) {
             this.OnTriggerExit(character.collider);
         }
     }
