@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Lvl;
 
-// Camera, sections and HUD (issue 5): the shared level with the HUD (pause menu, mandala, level name intro,
+// Camera, sections and HUD: the shared level with the HUD (pause menu, mandala, level name intro,
 // end panel), a candy, a balloon, and triggers that unlock the second section, end the level and show the balloon.
 public class HudTests
 {
