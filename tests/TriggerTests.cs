@@ -12,7 +12,7 @@ public class Flag : TrackableBehaviour
     public void Set(int state) => State = state;
 }
 
-// Triggers (jobs 2 and 8) and skills (job 13) in the shared level (Lvl.Level), and parallax layers (job 12).
+// Triggers and skills in the shared level (Lvl.Level), and parallax layers.
 public class TriggerTests
 {
     private static Character Get(Weights w) => Managers.Get<ControllerManager>().Characters.Characters.First(c => c.Weight == w);
