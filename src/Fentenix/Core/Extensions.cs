@@ -2,13 +2,12 @@
  * Dictionary helpers: a lookup with a fallback value and a removal of many keys.
  */
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 namespace Fentenix.Core
 {
     public static class Extensions
     {
-        public static U GetIfContains<T, U>(this IDictionary<T, U> dict, T key, [Optional] U defaultValue)
+        public static U GetIfContains<T, U>(this IDictionary<T, U> dict, T key, U defaultValue = default)
         {
             // Returns defaultValue instead of throwing when the key is absent.
             return (dict.ContainsKey(key) ? dict[key] : defaultValue);
