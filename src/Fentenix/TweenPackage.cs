@@ -77,9 +77,9 @@ namespace Fentenix
 			var package = new TweenPackage();
 
 			package.ease = varsDict.GetIfContains("ease", null) as Ease;
-			package.delay = Convert.ToDouble(varsDict.GetIfContains("delay", (double)0.0));
-			package.useFrames = (bool)varsDict.GetIfContains("useFrames", (bool)false);
-			package.overwrite = (bool)varsDict.GetIfContains("overwrite", (bool)false);
+			package.delay = Convert.ToDouble(varsDict.GetIfContains("delay", 0.0));
+			package.useFrames = (bool)varsDict.GetIfContains("useFrames", false);
+			package.overwrite = (bool)varsDict.GetIfContains("overwrite", false);
 			package.onComplete = varsDict.GetIfContains("onComplete", null) as Action<object>;
 			package.onCompleteParams = varsDict.GetIfContains("onCompleteParams", null);
 			package.immediateRender = varsDict.GetIfContains("immediateRender", null) as bool?;
