@@ -57,7 +57,7 @@ namespace Fentenix
 				}
 				this.ticker = (customTicker != null) ? customTicker : TweenNano.defaultTicker;
 				this._time = this.ticker.Ticks;
-				this._frame = (uint) 0;
+				this._frame = 0;
 			}
 			this.vars = TweenPackage.ParseObject(vars);
 			this._duration = duration;
@@ -302,8 +302,7 @@ namespace Fentenix
 				onCompleteParams = param,
 				useFrames = useFrames
 			};
-			TweenNano tn = new TweenNano(callback, 0, vars, null);
-			return tn;
+			return new TweenNano(callback, 0, vars, null);
 		}
 
 		public static void _updateRoot(double time) 
