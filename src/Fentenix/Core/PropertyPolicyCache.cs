@@ -14,9 +14,10 @@ public PropertyPolicyCache () {
 			if(cache == null) {
 				Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
                 IEnumerable<Type> policyTypes = 
-					from a in assemblies.SelectMany((Assembly a) => a.GetTypes(), (Assembly a, Type t) => new { a, t })
-					where typeof(IPropertyTypePolicy).IsAssignableFrom(a.t) && a.t.IsClass && !a.t.IsAbstract
-					select a.t;
+					from a in assemblies
+					from t in a.GetTypes()
+					where typeof(IPropertyTypePolicy).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract
+					select t;
 				cache = new Dictionary<Type, IPropertyTypePolicy>();
 				foreach(Type t in policyTypes) {
 					IPropertyTypePolicy policy = (Activator.CreateInstance(t) as IPropertyTypePolicy);
