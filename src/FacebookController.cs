@@ -68,12 +68,11 @@ using UnityEngine;
                 {
                     LoginCallback(res);
                 }
-                string _linkCaption = linkCaption;
                 FB.Feed(
                     string.Empty,
                     link,
                     linkName,
-                    _linkCaption,
+                    linkCaption,
                     linkDescription,
                     pictureURL,
                     string.Empty,
