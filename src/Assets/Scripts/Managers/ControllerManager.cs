@@ -136,8 +136,8 @@ namespace Assets.Scripts.Managers
         {
             // A missing 'Controllers' object, or a missing child named after T, makes this throw
             // NullReferenceException instead of returning null.
-            var managers = GameObject.Find("Controllers");
-            var child = managers.transform.FindChild(typeof(T).Name);
+            var controllers = GameObject.Find("Controllers");
+            var child = controllers.transform.FindChild(typeof(T).Name);
             return child.GetComponent<T>();
         }
 
