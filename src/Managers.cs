@@ -62,10 +62,10 @@ public sealed class Managers : MonoBehaviour
         where TManager : class, IManager, new()
     {
         var type = typeof(TManager);
-        var instance = new TManager();
+        var manager = new TManager();
 
         Debug.Log("Registering manager [" + type.FullName + "]...");
-        managers.Add(type, instance);
+        managers.Add(type, manager);
     }
 
     public static TManager Get<TManager>()
