@@ -57,7 +57,7 @@ public class SkillManager : MonoBehaviour {
         else
         {
             // Arrays cannot grow, so the array is copied to a list, extended and replaced.
-            var config = new System.Collections.Generic.List<SkillManager.SkillConfig>(skills);
+            var config = new System.Collections.Generic.List<SkillConfig>(skills);
             var newConfig = new SkillConfig { Skill = skill, Enabled = value };
             config.Add(newConfig);
             skills = config.ToArray();
