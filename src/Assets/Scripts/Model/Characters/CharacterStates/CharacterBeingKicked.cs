@@ -17,7 +17,7 @@ namespace Assets.Scripts.Model.Characters.CharacterStates
 		/// <summary>
 		/// Holds the kicker passed to the constructor.
 		/// </summary>
-		private Character swallowingChar;
+		private Character kickingChar;
 		private ICharacterState state;
 		
 		//implementa estado de interruptível de agrupamento para esse estado,
@@ -26,9 +26,9 @@ namespace Assets.Scripts.Model.Characters.CharacterStates
 		//de criar novos grupos, agrupar ou agrupar-se à outros personagens.
 		public bool IsInterruptable { get; private set; }
 		
-		public CharacterBeingKicked (Character owner, Character swallower) {
+		public CharacterBeingKicked (Character owner, Character kicker) {
 			this.ownerChar = owner;
-			this.swallowingChar = swallower;
+			this.kickingChar = kicker;
 			
 			this.IsInterruptable = false;
 			
@@ -40,7 +40,7 @@ namespace Assets.Scripts.Model.Characters.CharacterStates
 			// The standing behaviour updates first each frame, and then the kicker's state is
 			// checked.
 			state.Update ();
-			if (swallowingChar.CurrentStateType == typeof(CharacterDoneGrouping)) {
+			if (kickingChar.CurrentStateType == typeof(CharacterDoneGrouping)) {
 				IsInterruptable = true;
 				ownerChar.SetState (new CharacterDoneGrouping (ownerChar));
 			}
