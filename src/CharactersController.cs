@@ -247,12 +247,12 @@ public class CharactersController : MiniIniMoBehaviour
     private bool CastRay(Ray ray, bool ignorePlayers = false)
     {
         RaycastHit hit;
-        int towerMask = -5;
+        int layerMask = -5;
         if (ignorePlayers)
         {
-            towerMask &= ~(1 << LayerMask.NameToLayer("players"));
+            layerMask &= ~(1 << LayerMask.NameToLayer("players"));
         }
-        if (Physics.Raycast(ray, out hit, float.PositiveInfinity, towerMask))
+        if (Physics.Raycast(ray, out hit, float.PositiveInfinity, layerMask))
         {
             var comps = hit.collider.transform.GetComponents<MonoBehaviour>();
             var interactable = comps.OfType<IInteract>().FirstOrDefault();
@@ -408,11 +408,11 @@ public class CharactersController : MiniIniMoBehaviour
         lowerLeft.y += deltaAttempt;
         lowerRight.x = character.Max.x - deltaAttempt;
         lowerRight.y += deltaAttempt;
-        int index = 1 << LayerMask.NameToLayer("Collisions");
+        int collisionsMask = 1 << LayerMask.NameToLayer("Collisions");
 
         int maxAttempts = 15;
         float i = Mathf.Sign(delta.x);
-        while (!Physics.Raycast(lowerLeft, Vector3.down, cliffTreshold, index) && !Physics.Raycast(lowerRight, Vector3.down, cliffTreshold, index))
+        while (!Physics.Raycast(lowerLeft, Vector3.down, cliffTreshold, collisionsMask) && !Physics.Raycast(lowerRight, Vector3.down, cliffTreshold, collisionsMask))
         {
             Vector3 next = character.Position;
             next.x -= deltaAttempt * i * .5f;
