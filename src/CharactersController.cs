@@ -247,7 +247,7 @@ public class CharactersController : MiniIniMoBehaviour
     private bool CastRay(Ray ray, bool ignorePlayers = false)
     {
         RaycastHit hit;
-        int layerMask = -5;
+        int layerMask = Physics.DefaultRaycastLayers;
         if (ignorePlayers)
         {
             layerMask &= ~(1 << LayerMask.NameToLayer("players"));

@@ -96,7 +96,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        internal const int DefaultRaycastLayers = ~4;
+        public const int DefaultRaycastLayers = ~4;
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         const float Touch = 0.01f;
         static Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool>();
