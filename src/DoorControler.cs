@@ -46,8 +46,8 @@ public class DoorControler : TrackableBehaviour, ICommand
         movingAO = new PoolableReference<AudioObject>();
         stopAO = new PoolableReference<AudioObject>();
 
-        closed = transform.FindChild("Opened");
-        opened = transform.FindChild("Closed");
+        opened = transform.FindChild("Opened");
+        closed = transform.FindChild("Closed");
         door = transform.FindChild("PortaSprite");
         gears = transform.FindChildren(new System.Text.RegularExpressions.Regex(@"Engrenagem-?\d+"));
         movementParticles = transform.FindChildren(new System.Text.RegularExpressions.Regex(@"PoeiraPorta.*"))
@@ -76,7 +76,7 @@ public class DoorControler : TrackableBehaviour, ICommand
     protected void GoTo(DoorStates stop, bool instant = false, Transform[] customGears = null, ParticleSystem[] customMovementParticles = null)
     {
         double duration = instant ? 0 : Duration;
-        Vector3 target = stop == DoorStates.Closed ? opened.position : closed.position;
+        Vector3 target = stop == DoorStates.Closed ? closed.position : opened.position;
         if(stop == currentState && !isTweening)
         {
             return;
