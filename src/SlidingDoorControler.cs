@@ -89,8 +89,8 @@ public class SlidingDoorControler : TrackableBehaviour, ICommand
 	{
 		double duration = instant ? 0.0 : Duration;
 
-		Vector3 openedPos = stop == DoorStates.Closed ? new Vector3(8.0f, -46.0f, 44.0f) : new Vector3(-3.0f, -42.0f, 66.0f);
-		Vector3 openedBottomPos = stop == DoorStates.Closed ? new Vector3(0.0f, -23.0f, 1.0f) : new Vector3(0.0f, -13.0f, 1.0f);
+		Vector3 doorTarget = stop == DoorStates.Closed ? new Vector3(8.0f, -46.0f, 44.0f) : new Vector3(-3.0f, -42.0f, 66.0f);
+		Vector3 doorBottomTarget = stop == DoorStates.Closed ? new Vector3(0.0f, -23.0f, 1.0f) : new Vector3(0.0f, -13.0f, 1.0f);
 		
 		doorCollider.gameObject.SetActive(stop == DoorStates.Closed);
 		activatedLight.gameObject.SetActive(stop == DoorStates.Opened);
@@ -157,8 +157,8 @@ public class SlidingDoorControler : TrackableBehaviour, ICommand
 					})
 			}
 		);
-		To(door, duration, new { z = openedPos, ease = ease });
-		To(doorBottom, duration, new { y = openedBottomPos, ease = ease });
+		To(door, duration, new { z = doorTarget, ease = ease });
+		To(doorBottom, duration, new { y = doorBottomTarget, ease = ease });
 
 		TweenUtils.StartGearTweens(gears, activeTweens, duration, ease);
 		
