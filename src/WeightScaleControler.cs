@@ -328,10 +328,10 @@ public class WeightScaleControler: TrackableBehaviour
 
 		if (type == WeightScaleType.Compact)
 		{
-			var barPosition = new Vector3(barInitialScale.x, barInitialScale.y * pratoScale, 1f);
+			var barSpriteScale = new Vector3(barInitialScale.x, barInitialScale.y * pratoScale, 1f);
 			To(barSprite, duration, new
 				{
-					scale = barPosition,
+					scale = barSpriteScale,
 					ease = easeMolaPrato
 				});
 		}
