@@ -112,8 +112,7 @@ public class ElevatorControler : TrackableBehaviour, ICommand
         Vector2[] targetDisplacements = chainSprites.Select(sprite =>
         {
             float displacement = sprite.transform.position.y - stopPosition.y;
-            float height = displacement;
-            return new Vector2(sprite.dimensions.x, Mathf.Clamp(height, 0f, displacement));
+            return new Vector2(sprite.dimensions.x, Mathf.Clamp(displacement, 0f, displacement));
         }).ToArray();
 
         Ease ease = easeOut;
