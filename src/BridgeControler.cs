@@ -147,10 +147,10 @@ public class BridgeControler : TrackableBehaviour, ICommand
 
     public void Execute(object data)
     {
-        var xmlNode = data as IDictionary<string, object>;
-        if (xmlNode != null)
+        var config = data as IDictionary<string, object>;
+        if (config != null)
         {
-            cpIgnore = Convert.ToBoolean(xmlNode.GetIfContains("@ignoreCheckpoint", false));
+            cpIgnore = Convert.ToBoolean(config.GetIfContains("@ignoreCheckpoint", false));
             Debug.Log("ignore " + cpIgnore);
         }
 
