@@ -254,10 +254,10 @@ public class BaggageCarouselController : TrackableBehaviour, ICommand, IForceApp
     
     private void ExecuteAction(string action, System.Action<object> onCompleteCallback) {
         switch (action) {
-        case ("SwitchDirection"):
+        case "SwitchDirection":
             this.SwitchDirection(onCompleteCallback);
             break;
-        case ("SwitchActive"):
+        case "SwitchActive":
             this.SwitchActive(onCompleteCallback);
             break;
         default:
